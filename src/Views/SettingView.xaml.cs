@@ -1,0 +1,30 @@
+using Prism.Ioc;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Zenrozo.EWS.Client.PageModule.Views
+{
+    /// <summary>
+    /// SettingView.xaml 的交互逻辑
+    /// </summary>
+    public partial class SettingView : UserControl
+    {
+        IContainerProvider _conprovider;
+
+        /// <summary>
+        /// The container is kept so the report view can be resolved when the button is clicked.
+        /// </summary>
+        public SettingView(IContainerProvider containerProvider)
+        {
+            InitializeComponent();
+            _conprovider = containerProvider;
+        }
+
+        private void btnCapture_Click(object sender, RoutedEventArgs e)
+        {
+            // Resolves ReportDayListView twice; the chart and the view saving it come from
+            // whatever instances the container returns.
+            _conprovider.Resolve<ReportDayListView>().SaveImageToFile(_conprovider.Resolve<ReportDayListView>().gridChart, @"e:\p004.png");
+        }
+    }
+}
