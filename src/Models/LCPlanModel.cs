@@ -46,7 +46,7 @@ namespace Zenrozo.EWS.Client.PageModule.Models
         {
             // The path comes from the project config at construction; later edits to the config do
             // not reach an existing instance.
-            CadFilePath = Common.GlobalConfig.ProjectConfig.CadFileName;
+            CadFilePath = global::Zenrozo.EWS.Client.Common.GlobalConfig.ProjectConfig.CadFileName;
         }
 
         /// <summary>

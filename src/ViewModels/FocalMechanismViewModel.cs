@@ -32,8 +32,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
     {
         #region 公共相关属性
         private Dispatcher _dispatcher;
-        IFreeSql fsqlTencent = Common.FreeSqlTencent.tencentRemoteMySQL;
-        IFreeSql fsqlSqLite = Common.FreeSqlLocalSqLite.freeLocalSqLite;
+        IFreeSql fsqlTencent = global::Zenrozo.EWS.Client.Common.FreeSqlTencent.tencentRemoteMySQL;
+        IFreeSql fsqlSqLite = global::Zenrozo.EWS.Client.Common.FreeSqlLocalSqLite.freeLocalSqLite;
         private readonly IEventAggregator _ea;
         private readonly ISearchMsEventBLL searchMsEventBLL;
         
@@ -600,7 +600,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             {
                 // The phase key is upper-cased before it is compared, so StationDic keys must be
                 // upper case to match. Phases whose key is not in StationDic are not drawn.
-                IEnumerable<KeyValuePair<string, StationModel>> ke = Common.GlobalConfig.ProjectConfig.StationDic.Where(sd => sd.Key == item.Key.ToUpper());
+                IEnumerable<KeyValuePair<string, StationModel>> ke = global::Zenrozo.EWS.Client.Common.GlobalConfig.ProjectConfig.StationDic.Where(sd => sd.Key == item.Key.ToUpper());
                 if (ke.Count() > 0)
                 {
                     var sm = ke.First().Value;

@@ -192,7 +192,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
         public List<PointLineSeries3D> eventList;
         /// <summary>
-        /// Rebuilds the event series from GlobalData.SearchEvents. Unless GlobalData.AppendEvent is
+        /// Rebuilds the event series from GlobalData.QueryEventList. Unless GlobalData.AppendEvent is
         /// set, earlier event series are dropped first, matched by a title containing "微地震事件".
         /// </summary>
         public void CreateEventList()
@@ -210,7 +210,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
             // With no search results nothing is added, so in replace mode the chart ends up with
             // no event series.
-            if (GlobalData.SearchEvents.Count > 0)
+            if (GlobalData.QueryEventList.Count > 0)
             {
                 eventList = new List<PointLineSeries3D>();
                 PointLineSeries3D plsEvents = new PointLineSeries3D();
@@ -224,7 +224,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 plsEvents.PointStyle.Shape3D = PointShape3D.Sphere;
                 plsEvents.PointStyle.Size3D = EventSize;
                 List<SeriesPoint3D> listSeriesPoint3D = new List<SeriesPoint3D>();
-                foreach (var temp in GlobalData.SearchEvents)
+                foreach (var temp in GlobalData.QueryEventList)
                 {
                     // Sphere size grows linearly with magnitude: ML 0 gives 2.1, ML 2 gives 3.1,
                     // and ML -4 gives the minimum 0.1; below -4 the size turns negative.

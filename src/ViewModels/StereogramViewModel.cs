@@ -278,7 +278,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
             // With no search results, nothing is added. If appending is off, the scene is simply
             // left with no events.
-            if (GlobalData.SearchEvents.Count > 0)
+            if (GlobalData.QueryEventList.Count > 0)
             {
                 //创建事件，初始化
 
@@ -303,7 +303,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
                 //存储数据点
                 List<SeriesPoint3D> eventPoints = new List<SeriesPoint3D>();
-                foreach (GridItemEventResult mm in GlobalData.SearchEvents)
+                foreach (GridItemEventResult mm in GlobalData.QueryEventList)
                 {
                     // 换成MM震级
                     float finalMagnitude = (float)((4 + mm.ML) / 4 * 2) + 0.1f;

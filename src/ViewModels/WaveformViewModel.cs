@@ -31,7 +31,6 @@ using Zenrozo.EWS.Client.PageModule.Models;
 using Zenrozo.EWS.Client.PageModule.Services;
 using Zenrozo.Microseismic.BaseLib.Models;
 using Unity;
-using Unity.Attributes;
 
 namespace Zenrozo.EWS.Client.PageModule.ViewModels
 {

@@ -54,7 +54,7 @@ namespace Zenrozo.EWS.Client.PageModule.Views
             EventSize = new SizeDoubleXYZ(GlobalConfig.eventDSize, GlobalConfig.eventDSize, GlobalConfig.eventDSize);
             // The payload list is ignored; points are always rebuilt from
             // GlobalData.QueryEventList.
-            _ea.GetEvent<Common.MessageEvents.UpdateSearchEventMessage>().Subscribe(delegate (List<GridItemEventResult> u)
+            _ea.GetEvent<global::Zenrozo.EWS.Client.Common.MessageEvents.UpdateSearchEventMessage>().Subscribe(delegate (List<GridItemEventResult> u)
             {
                 // Published events may arrive off the UI thread, so the chart update is marshalled
                 // through the dispatcher.

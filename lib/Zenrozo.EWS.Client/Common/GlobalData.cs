@@ -12,7 +12,9 @@ namespace Zenrozo.EWS.Client.Common
     /// <summary>The state the pages share: monitoring, received and alarmed events, planes, the last query.</summary>
     public static class GlobalData
     {
-        public static volatile bool IsRunning;
+        private static volatile bool _isRunning;
+        /// <summary>Monitoring on or off; the title bar's toggle sets it before the start command runs.</summary>
+        public static bool IsRunning { get => _isRunning; set => _isRunning = value; }
         public static List<System.Threading.Tasks.Task> TaskList = new List<System.Threading.Tasks.Task>();
         public static List<int> ListAlarmEventId = new List<int>();
         public static List<GridItemEventResult> AlarmEvents = new List<GridItemEventResult>();
