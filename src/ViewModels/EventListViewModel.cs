@@ -376,9 +376,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             // ArgumentOutOfRangeException and fails this event and so the whole Task.WhenAll.
             string datePath = eventTimeStr.Substring(0, 4) + eventTimeStr.Substring(5, 2) + eventTimeStr.Substring(8, 2);
             string dataFilePath = GlobalConfig.ProjectConfig.MseedFilePath + "\\" + datePath + "\\";
-            // Unlike ComputeFMAsync, the hour here is taken as Substring(10, 3), three characters
-            // starting at the date/time separator; the name this builds has to match the one
-            // ComputeFM builds, or that method will download and read a different file.
+            // The hour is taken as Substring(10, 3), three characters starting at the date/time
+            // separator, as ComputeFMAsync and ComputeFM take it, so all read the same file.
             string dataFileName = "HA." + eventTimeStr.Substring(0, 4) + eventTimeStr.Substring(5, 2) + eventTimeStr.Substring(8, 2) +
                                   eventTimeStr.Substring(10, 3) + eventTimeStr.Substring(14, 2) + eventTimeStr.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString;
 
@@ -493,13 +492,11 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
         private async Task ComputeFMAsync(MmEvent curMmEvent)
         {
-            // This follows the same path and name layout as ProcessEventItem, except that the hour
-            // is taken as Substring(11, 2), so the two methods can produce different file names
-            // for the same event.
+            // This follows the same path and name layout as ProcessEventItem, hour included.
             string downLoadStr = curMmEvent.EventTimeStr;
             string datePath = downLoadStr.Substring(0, 4) + downLoadStr.Substring(5, 2) + downLoadStr.Substring(8, 2);
             var jsonStr = "HA." + downLoadStr.Substring(0, 4) + downLoadStr.Substring(5, 2) + downLoadStr.Substring(8, 2) +
-                          downLoadStr.Substring(11, 2) + downLoadStr.Substring(14, 2) + downLoadStr.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString + ".json";
+                          downLoadStr.Substring(10, 3) + downLoadStr.Substring(14, 2) + downLoadStr.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString + ".json";
 
             var jsonFilePath = Path.Combine(GlobalConfig.ProjectConfig.MseedFilePath, datePath);
 

@@ -600,6 +600,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     if (!GlobalData.AlarmEvents.Contains(gier))
                     {
                         #region 最后事件值处理
+                        GlobalData.AlarmEvents.Add(gier);
                         _ea.GetEvent<UpdateAlarmEventMessage>().Publish(gier);
                         if (canPlayAlarmSound)
                         {

@@ -29,7 +29,7 @@ namespace Zenrozo.EWS.Client.Common
         /// <summary>Seconds a plane's events stay valid (appSettings ValidSecend).</summary>
         public static int ValidSecend = int.Parse(ConfigurationManager.AppSettings["ValidSecend"]);
         public static int CurAlarmLevelValue;
-        public static Brush CurAlarmLevelColor;
+        public static Brush CurAlarmLevelColor { get; set; }
         public static List<GridItemEventResult> QueryEventList { get; set; } = new List<GridItemEventResult>();
         public static bool AppendEvent;
         public static List<int> unbrokenSameFocalList = new List<int>();
