@@ -68,16 +68,19 @@ namespace Zenrozo.EWS.Client.Common
         public void ExportPng(string fileName, int height, int width)
         {
             using (var stream = File.Create(fileName))
-                new OxyPlot.SkiaSharp.PngExporter { Width = width, Height = height, UseTextShaping = false }.Export(plotModel, stream);
+                Export(stream, height, width);
         }
 
         public BitmapSource ExportToBitmap(int height, int width)
         {
             var stream = new MemoryStream();
-            new OxyPlot.SkiaSharp.PngExporter { Width = width, Height = height, UseTextShaping = false }.Export(plotModel, stream);
+            Export(stream, height, width);
             stream.Position = 0;
             return BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
         }
+
+        private void Export(Stream stream, int height, int width) =>
+            new OxyPlot.SkiaSharp.PngExporter { Width = width, Height = height, UseTextShaping = false }.Export(plotModel, stream);
     }
 
     /// <summary>
