@@ -1,6 +1,8 @@
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Threading;
+using log4net;
+using log4net.Config;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Regions;
@@ -11,16 +13,18 @@ using Zenrozo.EWS.Client.Common;
 using Zenrozo.EWS.Client.IBLL;
 using Zenrozo.EWS.Client.ILog;
 using Zenrozo.EWS.Client.PageModule;
+using Zenrozo.EWS.Client.PageModule.Views;
 
 namespace Zenrozo.EWS.Client.Shell
 {
     /// <summary>Creates the container, registers what the module's views and view models take, loads the settings,
-    /// shows the window with its two regions and initialises the module.</summary>
+    /// shows the window with its regions and initialises the module.</summary>
     public partial class App : Application
     {
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            XmlConfigurator.Configure(LogManager.GetRepository(typeof(LogHelper).Assembly));
             var unity = new UnityContainer();
             var container = new UnityContainerExtension(unity);
             ContainerLocator.SetContainerExtension(container);
@@ -37,6 +41,10 @@ namespace Zenrozo.EWS.Client.Shell
             MainWindow = window;
             window.Show();
             module.OnInitialized(container);
+            // The selected event's waveform and focal mechanism stay beside every page.
+            var regionManager = unity.Resolve<IRegionManager>();
+            regionManager.RegisterViewWithRegion("WaveformRegion", typeof(WaveformView));
+            regionManager.RegisterViewWithRegion("FocalMechanismRegion", typeof(FocalMechanismView));
         }
     }
 }

@@ -162,7 +162,7 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                 var obj = fsqlSqLite.Select<LocalRealtimeResultEntity>().Where(re => re.EventTime == eventTimeStr).First();
                 if (obj == null)
                 {
-                    var eventDbInfo = searchMsEventBLL.GetEvent(eventTimeStr);
+                    var eventDbInfo = this.searchMsEventBLL.GetEvent(eventTimeStr);
                     if (eventDbInfo != null)
                     {
                         curMmEvent = new MmEvent();

@@ -1,5 +1,6 @@
 // Stand-in for Prism (Prism.Regions): named ContentControl regions, navigation to views
-// registered by name, and view discovery.
+// registered by name (a region keeps the views it has shown and shows one again when it is
+// still a navigation target), and view discovery.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -36,6 +37,7 @@ namespace Prism.Regions
         public static void SetRegionName(DependencyObject obj, string value) => obj.SetValue(RegionNameProperty, value);
 
         private static readonly Dictionary<string, ContentControl> Regions = new Dictionary<string, ContentControl>();
+        private static readonly Dictionary<string, List<object>> Views = new Dictionary<string, List<object>>();
         private static readonly Dictionary<string, List<Action<ContentControl>>> Pending = new Dictionary<string, List<Action<ContentControl>>>();
 
         private readonly IContainerProvider _container;
@@ -70,12 +72,23 @@ namespace Prism.Regions
                     (old as INavigationAware)?.OnNavigatedFrom(context);
                     (old.DataContext as INavigationAware)?.OnNavigatedFrom(context);
                 }
-                var view = _container.Resolve(typeof(object), source);
+                if (!Views.TryGetValue(regionName, out var views)) Views[regionName] = views = new List<object>();
+                var view = views.Find(v => v.GetType().Name == source && IsNavigationTarget(v, context));
+                if (view == null)
+                {
+                    views.RemoveAll(v => v.GetType().Name == source);
+                    views.Add(view = _container.Resolve(typeof(object), source));
+                }
                 host.Content = view;
                 (view as INavigationAware)?.OnNavigatedTo(context);
                 ((view as FrameworkElement)?.DataContext as INavigationAware)?.OnNavigatedTo(context);
             });
         }
+
+        /// <summary>A view is shown again unless it or its DataContext declines the navigation.</summary>
+        private static bool IsNavigationTarget(object view, NavigationContext context) =>
+            (view as INavigationAware)?.IsNavigationTarget(context) != false
+            && ((view as FrameworkElement)?.DataContext as INavigationAware)?.IsNavigationTarget(context) != false;
 
         public IRegionManager RegisterViewWithRegion(string regionName, Type viewType)
         {
