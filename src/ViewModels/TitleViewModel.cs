@@ -411,8 +411,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     this._ea.GetEvent<UpdateEventDominFreqMessage>().Publish(gier.DominantFreq);
                     this._logHelper.Debug(DateTime.Now.ToString("G") + ":回调执行", string.Format("事件ID:{0}LastEvent页面更新。", gier.EventID));
                 }
-                this._ea.GetEvent<UpdateLastAlarmEvent>().Publish(gier);
                 EventFunc.ComputeFM(gier);
+                this._ea.GetEvent<UpdateLastAlarmEvent>().Publish(gier);
                 /*中间处理*/
                 gier.DominantFreq = GlobalData.GetDominFreq(gier.EventTime);
                 #region 车间级预警

@@ -256,7 +256,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             }
             set
             {
-                childContent = value;
+                SetProperty(ref childContent, value);
             }
         }
         private FrameworkElement childContent;

@@ -34,7 +34,7 @@ namespace Zenrozo.EWS.Client.Tests
         }
 
         [Fact]
-        public void TheTaskQueueRunsTasksInOrderEachThenItsCallback()
+        public void TheTaskQueueRunsTasksInOrderEachThenItsCallbackAndGoesOnAfterAFailure()
         {
             var seen = new List<string>();
             var done = new CountdownEvent(2);
@@ -43,8 +43,8 @@ namespace Zenrozo.EWS.Client.Tests
                 TaskQueue.Instance.AddTaskAndRuning(new TaskData
                 {
                     EventTimeStr = t,
-                    Tasks = new Task(() => { Thread.Sleep(t == "first" ? 100 : 0); lock (seen) seen.Add("run " + t); }),
-                    CallBack = s => { lock (seen) seen.Add("callback " + s); done.Signal(); },
+                    Tasks = new Task(() => { Thread.Sleep(t == "first" ? 100 : 0); lock (seen) seen.Add("run " + t); if (t == "first") throw new IOException(); }),
+                    CallBack = s => { lock (seen) seen.Add("callback " + s); done.Signal(); if (s == "first") throw new IOException(); },
                 });
             }
 

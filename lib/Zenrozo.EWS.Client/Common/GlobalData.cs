@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -29,7 +30,15 @@ namespace Zenrozo.EWS.Client.Common
         /// <summary>Seconds a plane's events stay valid (appSettings ValidSecend).</summary>
         public static int ValidSecend = int.Parse(ConfigurationManager.AppSettings["ValidSecend"]);
         public static int CurAlarmLevelValue;
-        public static Brush CurAlarmLevelColor { get; set; }
+        private static Brush _curAlarmLevelColor;
+        /// <summary>The current alarm level's colour; bound in the early-warning page, so a change is announced.</summary>
+        public static Brush CurAlarmLevelColor
+        {
+            get => _curAlarmLevelColor;
+            set { _curAlarmLevelColor = value; StaticPropertyChanged?.Invoke(null, new PropertyChangedEventArgs(nameof(CurAlarmLevelColor))); }
+        }
+        /// <summary>The change event WPF listens to for static properties.</summary>
+        public static event EventHandler<PropertyChangedEventArgs> StaticPropertyChanged;
         public static List<GridItemEventResult> QueryEventList { get; set; } = new List<GridItemEventResult>();
         public static bool AppendEvent;
         public static List<int> unbrokenSameFocalList = new List<int>();

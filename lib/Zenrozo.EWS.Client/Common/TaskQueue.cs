@@ -12,7 +12,7 @@ namespace Zenrozo.EWS.Client.Common
         public Action<string> CallBack { get; set; }
     }
 
-    /// <summary>Runs the queued tasks one after another off the UI thread; each callback runs after its task, even a failed one.</summary>
+    /// <summary>Runs the queued tasks one after another off the UI thread; each callback runs after its task, even a failed one, and a failed callback stops none that follow.</summary>
     public class TaskQueue
     {
         public static TaskQueue Instance { get; } = new TaskQueue();
@@ -38,7 +38,14 @@ namespace Zenrozo.EWS.Client.Common
                 {
                     // A failed task still gets its callback.
                 }
-                data.CallBack?.Invoke(data.EventTimeStr);
+                try
+                {
+                    data.CallBack?.Invoke(data.EventTimeStr);
+                }
+                catch (Exception)
+                {
+                    // A failed callback does not stop the later tasks.
+                }
             }
         }
     }
