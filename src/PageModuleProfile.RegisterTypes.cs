@@ -1,4 +1,6 @@
 using Prism.Ioc;
+using Prism.Unity;
+using Unity;
 using Zenrozo.EWS.Client.PageModule.Views;
 
 namespace Zenrozo.EWS.Client.PageModule
@@ -13,7 +15,9 @@ namespace Zenrozo.EWS.Client.PageModule
             containerRegistry.RegisterForNavigation<EventStatView>();
             containerRegistry.RegisterForNavigation<FocalMechanismView>();
             containerRegistry.RegisterForNavigation<ReportView>();
-            containerRegistry.RegisterForNavigation<ReportDayListView>();
+            // One day-list view: the page the user opens is the one SettingView's capture resolves.
+            containerRegistry.RegisterSingleton<ReportDayListView>();
+            containerRegistry.GetContainer().RegisterFactory<object>(nameof(ReportDayListView), c => c.Resolve<ReportDayListView>());
             containerRegistry.RegisterForNavigation<StereogramView>();
             containerRegistry.RegisterForNavigation<WaveformView>();
             containerRegistry.RegisterForNavigation<SearchView>();

@@ -22,8 +22,8 @@ namespace Zenrozo.EWS.Client.PageModule.Views
 
         private void btnCapture_Click(object sender, RoutedEventArgs e)
         {
-            // Resolves ReportDayListView twice; the chart and the view saving it come from
-            // whatever instances the container returns.
+            // Resolves ReportDayListView twice; the module registers it once, so both are the
+            // day-list page the user opened.
             _conprovider.Resolve<ReportDayListView>().SaveImageToFile(_conprovider.Resolve<ReportDayListView>().gridChart, @"e:\p004.png");
         }
     }

@@ -50,6 +50,11 @@ namespace Prism.Unity
 {
     using Prism.Ioc;
 
+    public static class PrismIocExtensions
+    {
+        public static IUnityContainer GetContainer(this IContainerRegistry containerRegistry) => ((UnityContainerExtension)containerRegistry).Instance;
+    }
+
     public class UnityContainerExtension : IContainerExtension
     {
         public IUnityContainer Instance { get; }

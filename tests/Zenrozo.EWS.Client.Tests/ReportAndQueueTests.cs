@@ -5,9 +5,14 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using OxyPlot;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using OxyPlot.Axes;
+using Prism.Events;
 using Xunit;
 using Zenrozo.EWS.Client.Common;
+using Zenrozo.EWS.Client.Models;
+using Zenrozo.EWS.Client.PageModule.ViewModels;
 
 namespace Zenrozo.EWS.Client.Tests
 {
@@ -31,6 +36,30 @@ namespace Zenrozo.EWS.Client.Tests
             int Big(int at) => (png[at] << 24) | (png[at + 1] << 16) | (png[at + 2] << 8) | png[at + 3];
             Assert.Equal(1485, Big(16));
             Assert.Equal(585, Big(20));
+        }
+
+        [Fact]
+        public void TheEventListExportFillsTheShippedTemplate()
+        {
+            // The code reads the template at this Windows-style path; elsewhere it is one file name.
+            string template = Environment.CurrentDirectory + "\\resources\\ReportEventListTemp.xlsx";
+            if (!File.Exists(template))
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "resources", "ReportEventListTemp.xlsx"), template);
+            var vm = new ReportViewModel(new EventAggregator());
+            vm.SelectResult.Add(new GridItemEventResult { EventID = 7, EventTime = "2023-04-01 08:00:01.500", Energy = 500, Direction = 120, IsSelected = true });
+            vm.SelectResult.Add(new GridItemEventResult { EventID = 8, EventTime = "2023-04-01 09:00:00.000", Energy = 50 });
+            string fn = Db.TempDir() + "list.xlsx";
+
+            vm.ExportEventList(fn);
+
+            var book = new XSSFWorkbook(fn);
+            ISheet list = book.GetSheet("Sheet1"), stat = book.GetSheet("Sheet2");
+            Assert.Equal(2, list.GetRow(1).GetCell(10).NumericCellValue);
+            Assert.Equal(7, list.GetRow(3).GetCell(1).NumericCellValue);
+            Assert.Equal("NW60", list.GetRow(3).GetCell(10).StringCellValue);
+            Assert.Null(list.GetRow(4));
+            Assert.Equal(new[] { 1d, 1d, 0d, 0d }, Enumerable.Range(1, 4).Select(k => stat.GetRow(5).GetCell(k).NumericCellValue));
+            Assert.Equal("50%", stat.GetRow(6).GetCell(1).StringCellValue);
         }
 
         [Fact]

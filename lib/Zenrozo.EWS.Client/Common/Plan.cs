@@ -66,7 +66,7 @@ namespace Zenrozo.EWS.Client.Common
     public class ReportPlanImage
     {
         private const double Left = 80, Top = 50, Right = 50, Bottom = 50, Unit = 100, EventSize = 5;
-        private static List<(Color Color, double Width, Point[] Points)> _cadLines;
+        private static List<(CadLayerModel Layer, Point[] Points)> _cadLines;
 
         public VisualHost host { get; } = new VisualHost();
 
@@ -108,9 +108,9 @@ namespace Zenrozo.EWS.Client.Common
                     dc.DrawLine(gridPen, new Point(Left + x * _drawUnit, Top), new Point(Left + x * _drawUnit, Top + _heightRange * _drawUnit));
                 for (double y = 0; y <= _heightRange; y += Unit)
                     dc.DrawLine(gridPen, new Point(Left, Top + y * _drawUnit), new Point(Left + widthRange * _drawUnit, Top + y * _drawUnit));
-                foreach (var (color, lineWidth, points) in CadLines())
-                    dc.DrawGeometry(null, new Pen(new SolidColorBrush(color), lineWidth),
-                        CadGeometry.CreateCadGeometry(points.Select(p => ToCanvas(p.X, p.Y)).ToArray(), false, false));
+                foreach (var (layer, points) in CadLines())
+                    dc.DrawGeometry(new SolidColorBrush(layer.lineColor), new Pen(new SolidColorBrush(layer.lineColor), layer.linewidth),
+                        CadGeometry.CreateCadGeometry(points.Select(p => ToCanvas(p.X, p.Y)).ToArray(), layer.lineClose, layer.isFill));
             }
             host.AddVisual(background);
 
@@ -127,11 +127,11 @@ namespace Zenrozo.EWS.Client.Common
         }
 
         /// <summary>The polylines of the shown layers of GlobalConfig.CadLayerConfigs, read once from the drawing.</summary>
-        private static List<(Color, double, Point[])> CadLines()
+        private static List<(CadLayerModel, Point[])> CadLines()
         {
             if (_cadLines != null)
                 return _cadLines;
-            var lines = new List<(Color, double, Point[])>();
+            var lines = new List<(CadLayerModel, Point[])>();
             var model = DwgReader.Read(GlobalConfig.ProjectConfig.CadFileName);
             foreach (var layer in GlobalConfig.CadLayerConfigs.Where(l => l.isShow))
             {
@@ -142,7 +142,7 @@ namespace Zenrozo.EWS.Client.Common
                         : entity is DxfLine line ? new[] { new Point(line.Start.X, line.Start.Y), new Point(line.End.X, line.End.Y) }
                         : new Point[0];
                     if (points.Length > 0)
-                        lines.Add((layer.lineColor, layer.linewidth, points));
+                        lines.Add((layer, points));
                 }
             }
             return _cadLines = lines;
