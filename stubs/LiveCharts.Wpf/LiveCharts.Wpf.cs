@@ -80,8 +80,8 @@ namespace LiveCharts.Wpf
                 if (!(all[i] is PieSeries series) || values[i] <= 0)
                     continue;
                 double share = values[i] / total;
-                double sweep = share * 360, middle = (start + sweep / 2) * Math.PI / 180;
-                var c = new Point(centre.X + series.PushOut * Math.Cos(middle), centre.Y + series.PushOut * Math.Sin(middle));
+                double sweep = share * 360;
+                var c = OnCircle(centre, series.PushOut, start + sweep / 2);
                 Geometry geometry;
                 if (share >= 1)
                     geometry = new EllipseGeometry(c, radius, radius);
