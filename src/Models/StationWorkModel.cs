@@ -59,11 +59,12 @@ namespace Zenrozo.EWS.Client.PageModule.Models
                 // The loop variable is copied so each callback keeps its own station index.
                 int ii = i;
                 Func<StationModel, ChannelModel> writer = WriteChannelZ; //写入函数
-                AsyncCallback callback = (ar) =>
+                Action<Task<ChannelModel>> callback = (ar) =>
                 {
-                    // EndInvoke rethrows any exception from WriteChannelZ inside the callback
-                    // thread.
-                    ChannelModel cm = writer.EndInvoke(ar);
+                    // A station whose file fails to load is left with an empty queue; the failure
+                    // stays in its task instead of ending the process.
+                    if (ar.IsFaulted) return;
+                    ChannelModel cm = ar.Result;
                     // All samples of one file are queued under the lock so readers never see a
                     // half-filled batch.
                     lock (_lock)
@@ -76,8 +77,7 @@ namespace Zenrozo.EWS.Client.PageModule.Models
                     }
                 }
                 ;
-                // Delegate BeginInvoke only works on .NET Framework.
-                writer.BeginInvoke(Stations[ii], callback, null);
+                Task.Run(() => writer(Stations[ii])).ContinueWith(callback);
             }
         }
 
@@ -94,7 +94,7 @@ namespace Zenrozo.EWS.Client.PageModule.Models
             cm.Name = sm.Name;
             cm.datas = new double[SingleFileLength];
             // Reads only the first channel block: samples start on the second line.
-            var context = new StreamReader(sm.FilePath).ReadToEnd(); ;
+            var context = File.ReadAllText(sm.FilePath);
             string[] words = context.Split('\n');
             for (int i = 0; i < SingleFileLength; i++)
             {
@@ -128,16 +128,16 @@ namespace Zenrozo.EWS.Client.PageModule.Models
             // up.
             if (sm.cz.IsEmpty)
             {
-                var context = new StreamReader(sm.FilePath).ReadToEnd(); ;
+                var context = File.ReadAllText(sm.FilePath);
                 string[] words = context.Split('\n');
                 lock (_lock)
                 {
                     for (int i = 0; i < SingleFileLength; i++)
                     {
                         int ii = i;
-                        // When parsing fails, the Average of the queue so far is used; on the
-                        // first sample that queue is empty and Average throws.
-                        int valueZ = (int)(int.TryParse(words[ii + 1], out int value) ? value : sm.cz.Average());
+                        // When parsing fails, the Average of the queue so far is used, or 0 while
+                        // the queue is still empty.
+                        int valueZ = (int)(int.TryParse(words[ii + 1], out int value) ? value : sm.cz.DefaultIfEmpty().Average());
                         // Z values of 30000 and up are dropped, so the Z queue can end up shorter
                         // than the E and N queues.
                         if (valueZ < 30000)
@@ -148,7 +148,7 @@ namespace Zenrozo.EWS.Client.PageModule.Models
                     {
                         int ii = i;
                         // The E block starts at line 30003, two lines past the end of the Z block.
-                        int valueC = (int)(int.TryParse(words[ii + 30_003], out int value) ? value : sm.ce.Average());
+                        int valueC = (int)(int.TryParse(words[ii + 30_003], out int value) ? value : sm.ce.DefaultIfEmpty().Average());
                         sm.ce.Enqueue(valueC);
                     }
 
@@ -156,7 +156,7 @@ namespace Zenrozo.EWS.Client.PageModule.Models
                     {
                         int ii = i;
                         // The N block starts at line 60004.
-                        int valueN = (int)(int.TryParse(words[ii + 60_004], out int value) ? value : sm.cn.Average());
+                        int valueN = (int)(int.TryParse(words[ii + 60_004], out int value) ? value : sm.cn.DefaultIfEmpty().Average());
                         sm.cn.Enqueue(valueN);
                     }
                 }

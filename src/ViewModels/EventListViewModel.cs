@@ -282,7 +282,9 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             }).ContinueWith(t =>
             {
                 // Continues after the search task whether it succeeded or not; when SearchEvents
-                // throws, results stays null and the lists are left as they were.
+                // throws, the failure is logged, results stays null and the lists are left as they
+                // were.
+                if (t.IsFaulted) _logHelper.Error(this, t.Exception.ToString());
                 if (results != null)
                 {
                     
@@ -323,22 +325,32 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             var et = TimeFC.Cond2;
             CheckBarVis = Visibility.Visible; // 显示加载栏
 
-            var results = await SearchEventsAsync(st, et); // 异步调用
-            // If SearchEventsAsync throws, nothing in this method catches it, so the line that
-            // hides the bar is skipped and the bar stays visible.
-            if (results != null)
+            try
             {
-                GlobalData.QueryEventList = new List<GridItemEventResult>(results);
-                QueryEventList = new ObservableCollection<GridItemEventResult>(results);
+                // The search runs on the thread pool, so its downloads and file reads do not hold
+                // up the UI thread; the lists below are set back on the UI thread.
+                var results = await Task.Run(() => SearchEventsAsync(st, et)); // 异步调用
+                if (results != null)
+                {
+                    GlobalData.QueryEventList = new List<GridItemEventResult>(results);
+                    QueryEventList = new ObservableCollection<GridItemEventResult>(results);
 
-                var mes = results.Where(rs => rs.Energy >= MiddleEnergy).ToList();
-                MiddleEnergyEvents = mes;
-                MiddleEventCount = mes.Count;
+                    var mes = results.Where(rs => rs.Energy >= MiddleEnergy).ToList();
+                    MiddleEnergyEvents = mes;
+                    MiddleEventCount = mes.Count;
 
-                ea.GetEvent<UpdateSearchEventMessage>().Publish(results);
+                    ea.GetEvent<UpdateSearchEventMessage>().Publish(results);
+                }
             }
-
-            CheckBarVis = Visibility.Collapsed; // 隐藏加载栏
+            catch (Exception ex)
+            {
+                // A failed search is logged and leaves the lists as they were.
+                _logHelper.Error(this, ex.ToString());
+            }
+            finally
+            {
+                CheckBarVis = Visibility.Collapsed; // 隐藏加载栏
+            }
         }
 
 

@@ -239,11 +239,11 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             }).Select(g => new { ML = g.Key, count = g.Count() });
             _dispatcher.Invoke(() =>
             {
+                // Every band starts again at 0, so a band with no events in this result shows 0
+                // rather than its count from an earlier search.
+                foreach (var series in PieMLSeriesCollection) series.Values = new ChartValues<double> { 0 };
                 foreach (var item in mlGroup)
                 {
-                    // Buckets that get no events in this result keep their previous value, because
-                    // only the groups that are present are written back; a band empty in the new
-                    // search shows its old count, or the initial 0.
                     var tar = PieMLSeriesCollection.Where(g => g.Title == item.ML);
                     if (tar != null)
                     {
@@ -283,11 +283,11 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             }).Select(g => new { Grade = g.Key, count = g.Count() });
             _dispatcher.Invoke(() =>
             {
+                // Same rule as the magnitude pie: every grade starts again at 0, the starting D
+                // value of 100 included.
+                foreach (var series in PieGradeSeriesCollection) series.Values = new ChartValues<double> { 0 };
                 foreach (var item in mlGroup)
                 {
-                    // Same rule as the magnitude pie: only grades present in this result are
-                    // overwritten, so the starting D value of 100 stays on screen until some event
-                    // is graded D.
                     var tar = PieGradeSeriesCollection.Where(g => g.Title == item.Grade);
                     if (tar != null)
                     {

@@ -231,7 +231,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     float size = (float)((4 + temp.ML) / 4 * 2) + 0.1f;
 
                     //颜色的渐变
-                    int deep = (int)((temp.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault);
+                    int deep = Math.Clamp((int)((temp.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault), 0, GlobalConfig.ColorCountDefault);
                     Color cr = GlobalConfig.eventDepthColor[deep];
                     // Northing (Y) goes on the chart X axis and easting (X) on the chart Z axis,
                     // with a fixed height of 20, matching the plan layout of the CAD lines.

@@ -547,9 +547,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
                 // Maps depth to a colour slot: the fraction of the work-area depth range times
                 // ColorCountDefault. For example, Z halfway between ZMin and ZMax with 10 colours
-                // gives index 5. Z must lie within [ZMin, ZMax) for the index to fall inside
-                // eventDepthColor.
-                int depthInx = (int)((result.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault);
+                // gives index 5. A Z outside [ZMin, ZMax] takes the nearest end colour.
+                int depthInx = Math.Clamp((int)((result.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault), 0, GlobalConfig.ColorCountDefault);
 
               Color color = GlobalConfig.eventDepthColor[depthInx];
 

@@ -308,7 +308,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     // 换成MM震级
                     float finalMagnitude = (float)((4 + mm.ML) / 4 * 2) + 0.1f;
                     // 当前事件深度级别
-                    var colorLevel = (int)((mm.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault);
+                    var colorLevel = Math.Clamp((int)((mm.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault), 0, GlobalConfig.ColorCountDefault);
                     // 当前深度对应的颜色
                     System.Windows.Media.Color finalColor = GlobalConfig.eventDepthColor[colorLevel];
                     // 将事件添加到数据里

@@ -359,8 +359,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 td.Tasks = (new Task(() =>
                 {//Action
                     // A result of -1 or lower from Download skips the conversion. The callback
-                    // still runs, so UpdateWavesFromTxt must then find an existing .txt or its
-                    // StreamReader throws.
+                    // still runs and then leaves the charts as they are when no .txt exists.
                     var res = new DownloadWavedata().Download(EventTimeStr, dataFilePath, dataFileName + mseedStr, GlobalConfig.UseWaveDataTable);
                     if (res > -1)
                     {//下载下来还要确软件调用软件将数据转为ascii码
@@ -371,6 +370,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 // through the dispatcher.
                 td.CallBack = new Action<string>((res) =>
                 {
+                    if (!File.Exists(asciiSavePath)) return;
                     _dispatcher.Invoke(() =>
                     {
                         // Order matters here. Parsing fills smList, _channelCount is derived from
@@ -649,6 +649,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         {
             if (LChartALL != null)
             {
+                LChartALL.Dispose();
                 LChartALL = null;
             }
             // The chart is created when WavesCombination is set in the constructor, which must
@@ -683,6 +684,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         {
             if (LChartALL != null)
             {
+                LChartALL.Dispose();
                 LChartALL = null;
             }
             LChartALL = new LightningChart();

@@ -384,9 +384,9 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                                     float temp = (float)((4 + geie.ML) / 4f * 2) + .1f;
                                     // Elevation is mapped linearly onto the depth colour table.
                                     // For example, with ZMin -1000, ZMax 0, Z -500 and 10 colours,
-                                    // the index is 5. Z must lie inside the configured Z range for
-                                    // the index to fall inside the table.
-                                    int y = (int)((geie.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault);
+                                    // the index is 5. A Z outside the configured Z range takes the
+                                    // nearest end colour.
+                                    int y = Math.Clamp((int)((geie.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault), 0, GlobalConfig.ColorCountDefault);
                                     Color c = GlobalConfig.eventDepthColor[y];
                                     BrushEvent = new SolidColorBrush(c);
                                     Pen pen2 = new Pen(BrushEvent, 0);

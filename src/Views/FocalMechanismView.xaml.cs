@@ -387,7 +387,7 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                         // Depth is mapped to an index into the colour table as its fraction of the
                         // Z range times the colour count. For example, half way down with 10
                         // colours gives index 5.
-                        int depthIndex = (int)((curMmEvent.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault);
+                        int depthIndex = Math.Clamp((int)((curMmEvent.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault), 0, GlobalConfig.ColorCountDefault);
                         Color centerColor = GlobalConfig.eventDepthColor[depthIndex];
                         BrushEvent = new SolidColorBrush(centerColor);
                         Pen p = new Pen(BrushEvent, 0);

@@ -74,9 +74,9 @@ namespace Zenrozo.EWS.Client.PageModule.Views
             {
                 //事件大小
                 float size = (float)((4 + item.ML) / 4 * 4) + 0.1f;
-                // Depth is scaled into 0..ColorCountDefault across the work area, so a Z equal to
-                // ZMax gives an index one past a table of that length.
-                int zindex = (int)((item.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault);
+                // Depth is scaled into 0..ColorCountDefault across the work area; a Z outside it
+                // takes the nearest end colour.
+                int zindex = Math.Clamp((int)((item.Z - GlobalConfig.ProjectConfig.WorkArea.ZMin) / Math.Abs(GlobalConfig.ProjectConfig.WorkArea.ZMax - GlobalConfig.ProjectConfig.WorkArea.ZMin) * GlobalConfig.ColorCountDefault), 0, GlobalConfig.ColorCountDefault);
                 Color color=GlobalConfig.eventDepthColor[zindex];
                 sp.Add(new SeriesPoint3D(item.X,
                     GlobalConfig.BaseZ - item.Z, item.Y, color, size));
@@ -91,8 +91,9 @@ namespace Zenrozo.EWS.Client.PageModule.Views
             ple.PointsVisible = true;
             ple.PointStyle.Shape3D = PointShape3D.Sphere;
             ple.PointStyle.Size3D = EventSize;
-            // Each call adds a new series rather than replacing the previous one.
+            // The new series replaces the previous update's, the only series this chart holds.
             ple.AddPoints(sp.ToArray(), false);
+            chart.View3D.PointLineSeries3D.Clear();
             chart.View3D.PointLineSeries3D.Add(ple);
             chart.EndUpdate();
         }

@@ -1,10 +1,12 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using Zenrozo.EWS.Client.PageModule.Models;
 using Zenrozo.EWS.Client.PageModule.Services;
+using Zenrozo.Microseismic.BaseLib.Models;
 
 namespace Zenrozo.EWS.Client.Tests
 {
@@ -53,6 +55,27 @@ namespace Zenrozo.EWS.Client.Tests
             channel.ReadDataFromTxt(fn, 1);
             Assert.Equal(100000, channel.datas[0]);
             Assert.Equal(129999, channel.datas.Last());
+        }
+
+        [Fact]
+        public void StationsQueueTheirSamplesAndAnUnreadableFileLeavesOnlyItsStationEmpty()
+        {
+            string dir = Db.TempDir();
+            var lines = new StringBuilder("TIMESERIES HA_NE1_01_SHZ_D\n\n");
+            for (int i = 1; i < 90003; i++) lines.Append(31000 + i).Append('\n');
+            File.WriteAllText(dir + "HA.NE1.txt", lines.ToString());
+            var work = new StationWorkModel { files = new[] { dir + "HA.NE1.txt", dir + "HA.SE1.txt" } };
+            work.InitWork();
+
+            work.StartWriter();
+
+            Assert.True(SpinWait.SpinUntil(() => work.Stations[0].cz.Count == 30000, 5000));
+            Assert.Equal(new double[] { 32400, 31001 }, work.Reader(work.Stations[0], 2));
+            Assert.Empty(work.Stations[1].cz);
+
+            // A blank first sample takes the average of the still empty queue, 0.
+            work.Writer(work.Stations[1] = new StationModel { FilePath = dir + "HA.NE1.txt" });
+            Assert.Equal(0, work.Stations[1].cz.First());
         }
     }
 }

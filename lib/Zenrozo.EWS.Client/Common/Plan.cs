@@ -117,7 +117,7 @@ namespace Zenrozo.EWS.Client.Common
             foreach (var e in events)
             {
                 double size = EventSize * ((4 + e.ML) / 4f * 2 + .1f);
-                int index = (int)((e.Z - area.ZMin) / Math.Abs(area.ZMax - area.ZMin) * GlobalConfig.ColorCountDefault);
+                int index = Math.Clamp((int)((e.Z - area.ZMin) / Math.Abs(area.ZMax - area.ZMin) * GlobalConfig.ColorCountDefault), 0, GlobalConfig.ColorCountDefault);
                 var brush = new SolidColorBrush(GlobalConfig.eventDepthColor[index]);
                 var marker = new TaggedVisual { Tag = e };
                 using (DrawingContext dc = marker.RenderOpen())

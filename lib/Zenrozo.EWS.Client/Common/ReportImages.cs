@@ -118,7 +118,7 @@ namespace Zenrozo.EWS.Client.Common
             var points = new List<SeriesPoint3D>();
             foreach (var e in events)
             {
-                int index = (int)((e.Z - area.ZMin) / Math.Abs(area.ZMax - area.ZMin) * GlobalConfig.ColorCountDefault);
+                int index = Math.Clamp((int)((e.Z - area.ZMin) / Math.Abs(area.ZMax - area.ZMin) * GlobalConfig.ColorCountDefault), 0, GlobalConfig.ColorCountDefault);
                 points.Add(new SeriesPoint3D(e.X, GlobalConfig.BaseZ - e.Z, e.Y, GlobalConfig.eventDepthColor[index], e.ML + 4.1));
             }
             series.Points = points.ToArray();
