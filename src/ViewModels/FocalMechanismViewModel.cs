@@ -365,8 +365,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     // Each strike-slip segment runs 50 units north and 50 units south of the
                     // event, with the two segments offset 10 units east and 10 units west. Before
                     // rotation this gives two parallel segments 100 long and 20 apart.
-                    fractureLine1.p1 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin + point_X_r2Center), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
-                    fractureLine1.p2 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin + point_X_r2Center), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
+                    fractureLine1.p1 = new FracturePoint((float)(CurMmEvent.X - EAxisMin + point_X_r2Center), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
+                    fractureLine1.p2 = new FracturePoint((float)(CurMmEvent.X - EAxisMin + point_X_r2Center), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
 
                     // The segments are rotated about the event itself, by Direction in degrees, so
                     // the pair stays centred on the event.
@@ -382,8 +382,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     //绘制另一个点的走滑线条
 
                     FractureLine fractureLine2 = new FractureLine();
-                    fractureLine2.p1 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin - point_X_r2Center), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
-                    fractureLine2.p2 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin - point_X_r2Center), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
+                    fractureLine2.p1 = new FracturePoint((float)(CurMmEvent.X - EAxisMin - point_X_r2Center), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
+                    fractureLine2.p2 = new FracturePoint((float)(CurMmEvent.X - EAxisMin - point_X_r2Center), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
 
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine2.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine2.p2, CurMmEvent.Direction);
@@ -398,8 +398,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     FractureLine fractureLine3 = new FractureLine();
                     // The dip-slip segment has no east offset, so a single line passes through the
                     // event.
-                    fractureLine3.p1 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
-                    fractureLine3.p2 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
+                    fractureLine3.p1 = new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
+                    fractureLine3.p2 = new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
 
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine3.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine3.p2, CurMmEvent.Direction);
@@ -417,8 +417,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     // through it along Direction.
                     PlotModel.Annotations.Add(CreateTensileModel(CurMmEvent, EAxisMin, NAxisMin));
 
-                    fractureLine4.p1 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
-                    fractureLine4.p2 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
+                    fractureLine4.p1 = new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
+                    fractureLine4.p2 = new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
 
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine4.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine4.p2, CurMmEvent.Direction);
@@ -434,8 +434,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     FractureLine fractureLine6 = new FractureLine();
                     // Tensile_strikeslip draws the same two offset segments as strike-slip and
                     // nothing more.
-                    fractureLine6.p1 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin + point_X_r2Center), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
-                    fractureLine6.p2 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin + point_X_r2Center), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
+                    fractureLine6.p1 = new FracturePoint((float)(CurMmEvent.X - EAxisMin + point_X_r2Center), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
+                    fractureLine6.p2 = new FracturePoint((float)(CurMmEvent.X - EAxisMin + point_X_r2Center), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
 
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine6.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine6.p2, CurMmEvent.Direction);
@@ -449,8 +449,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     //绘制另一个点的走滑线条
 
                     FractureLine fractureLine8 = new FractureLine();
-                    fractureLine8.p1 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin - point_X_r2Center), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
-                    fractureLine8.p2 = new FracturePoint((float)((float)CurMmEvent.X - EAxisMin - point_X_r2Center), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
+                    fractureLine8.p1 = new FracturePoint((float)(CurMmEvent.X - EAxisMin - point_X_r2Center), (float)(CurMmEvent.Y - point_Y_r2Center - NAxisMin));
+                    fractureLine8.p2 = new FracturePoint((float)(CurMmEvent.X - EAxisMin - point_X_r2Center), (float)(CurMmEvent.Y + point_Y_r2Center - NAxisMin));
 
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine8.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine8.p2, CurMmEvent.Direction);
@@ -605,9 +605,9 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 {
                     var sm = ke.First().Value;
 
-                    // Only a positive first motion is filled red. A value of 0 or -1 gives a
-                    // transparent square that shows only its black outline.
-                    if (item.Value > 0)
+                    // A positive first motion, 0 included as the solver counts it, is filled red.
+                    // A value of -1 gives a transparent square that shows only its black outline.
+                    if (item.Value != -1)
                     {
 
                         PlotModel.Annotations.Add(CreatePolygon(sm.Name, sm.E - EAxisMin, sm.N - NAxisMin, StationSize, OxyColors.Red));
@@ -695,7 +695,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         {
             double x = mmEvent.X - EAxisMin;
             double y = mmEvent.Y - NAxisMin;
-            double AngleOfRotation = mmEvent.Direction;
+            // Direction is in degrees; the outline is turned in radians.
+            double AngleOfRotation = mmEvent.Direction * Math.PI / 180;
             double MajorAxisLength = 50f;
             double MinorAxisLength = 30f;
 
@@ -730,10 +731,11 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             for (double theta = 0d; theta < 2 * Math.PI; theta += t)
             {
                 // AngleOfRotation is used directly in Math.Cos and Math.Sin, so it is taken as
-                // radians here, not degrees.
+                // radians here, not degrees. The outline is turned clockwise, as PointRotate turns
+                // the fault lines.
                 var X = a * Math.Cos(AngleOfRotation) * Math.Cos(theta) + b * Math.Sin(AngleOfRotation) * Math.Sin(theta) + x;
 
-                var Y = b * Math.Cos(AngleOfRotation) * Math.Sin(theta) + a * Math.Sin(AngleOfRotation) * Math.Cos(theta) + y;
+                var Y = b * Math.Cos(AngleOfRotation) * Math.Sin(theta) - a * Math.Sin(AngleOfRotation) * Math.Cos(theta) + y;
                 newAnnotation.Points.Add(new DataPoint(X, Y));
             }
             return newAnnotation;
@@ -742,24 +744,24 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         public void DrawStrikeSlip(MmEvent CurMmEvent)
         {
             FractureLine fractureLine1 = new FractureLine();
-            // These segments use raw event coordinates with no work-area shift, ±2 units across
-            // and ±10 units along.
-            fractureLine1.p1 = new FracturePoint((float)((float)CurMmEvent.X + 2f), (float)(CurMmEvent.Y - 10));
-            fractureLine1.p2 = new FracturePoint((float)((float)CurMmEvent.X + 2f), (float)(CurMmEvent.Y + 10));
+            // These segments are shifted to the work-area corner like the other symbols, ±2 units
+            // across and ±10 units along.
+            fractureLine1.p1 = new FracturePoint((float)(CurMmEvent.X - EAxisMin + 2f), (float)(CurMmEvent.Y - NAxisMin - 10));
+            fractureLine1.p2 = new FracturePoint((float)(CurMmEvent.X - EAxisMin + 2f), (float)(CurMmEvent.Y - NAxisMin + 10));
 
-            var t1 = PointRotate(new FracturePoint((float)(CurMmEvent.X), (float)(CurMmEvent.Y)), fractureLine1.p1, CurMmEvent.Direction);
-            var t2 = PointRotate(new FracturePoint((float)(CurMmEvent.X), (float)(CurMmEvent.Y)), fractureLine1.p2, CurMmEvent.Direction);
+            var t1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine1.p1, CurMmEvent.Direction);
+            var t2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine1.p2, CurMmEvent.Direction);
 
             fractureLine1.p1 = new FracturePoint((float)t1.X, (float)t1.Y);
             fractureLine1.p2 = new FracturePoint((float)t2.X, (float)t2.Y);
             PlotModel.Annotations.Add(CreateStrikeSlipModel(fractureLine1));
 
             FractureLine fractureLine2 = new FractureLine();
-            fractureLine2.p1 = new FracturePoint((float)((float)CurMmEvent.X - 2f), (float)(CurMmEvent.Y - 10));
-            fractureLine2.p2 = new FracturePoint((float)((float)CurMmEvent.X - 2f), (float)(CurMmEvent.Y + 10));
+            fractureLine2.p1 = new FracturePoint((float)(CurMmEvent.X - EAxisMin - 2f), (float)(CurMmEvent.Y - NAxisMin - 10));
+            fractureLine2.p2 = new FracturePoint((float)(CurMmEvent.X - EAxisMin - 2f), (float)(CurMmEvent.Y - NAxisMin + 10));
 
-            t1 = PointRotate(new FracturePoint((float)(CurMmEvent.X), (float)(CurMmEvent.Y)), fractureLine2.p1, CurMmEvent.Direction);
-            t2 = PointRotate(new FracturePoint((float)(CurMmEvent.X), (float)(CurMmEvent.Y)), fractureLine2.p2, CurMmEvent.Direction);
+            t1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine2.p1, CurMmEvent.Direction);
+            t2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine2.p2, CurMmEvent.Direction);
 
             fractureLine2.p1 = new FracturePoint((float)t1.X, (float)t1.Y);
             fractureLine2.p2 = new FracturePoint((float)t2.X, (float)t2.Y);
@@ -773,11 +775,10 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         /// <returns></returns>
         public LineAnnotation CreateStrikeSlipModel(FractureLine fractureLine)
         {
-            // The line is stored as slope and intercept, clipped to the X range between p1 and p2.
-            // If both end points share the same X, the division gives infinity or NaN.
+            // The line is stored as slope and intercept, clipped to the segment between p1 and p2
+            // (SetSegment). If both end points share the same X, the division gives infinity or
+            // NaN, and SetSegment draws the segment as a vertical line instead.
             double k = (fractureLine.p2.Y - fractureLine.p1.Y) / (fractureLine.p2.X - fractureLine.p1.X);
-            // A slope of exactly 0 is replaced by 0.5 before the intercept is computed from p2.
-            if (k == 0) k = 0.5;
             // Because the intercept is taken at p2, the drawn line always passes through p2.
             double b = fractureLine.p2.Y - k * fractureLine.p2.X;
             LineAnnotation annotation = new LineAnnotation();
@@ -786,8 +787,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             annotation.Intercept = b;
             annotation.Slope = k;
             annotation.Color = OxyColors.Black;
-            annotation.MaximumX = fractureLine.p2.X;
-            annotation.MinimumX = fractureLine.p1.X;
+            SetSegment(annotation, fractureLine);
             annotation.LineStyle = OxyPlot.LineStyle.Solid;
             annotation.StrokeThickness = 2;
 
@@ -802,7 +802,6 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         public LineAnnotation CreateDipSlipModel(FractureLine fractureLine)
         {
             double k = (fractureLine.p2.Y - fractureLine.p1.Y) / (fractureLine.p2.X - fractureLine.p1.X);
-            if (k == 0) k = 0.5;
             double b = fractureLine.p2.Y - k * fractureLine.p2.X;
 
             LineAnnotation annotation = new LineAnnotation();
@@ -812,8 +811,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             annotation.Intercept = b;
             annotation.Slope = k;
             annotation.Color = OxyColors.Blue;
-            annotation.MaximumX = fractureLine.p2.X;
-            annotation.MinimumX = fractureLine.p1.X;
+            SetSegment(annotation, fractureLine);
             annotation.LineStyle = OxyPlot.LineStyle.Solid;
             annotation.StrokeThickness = 2;
 
@@ -847,21 +845,34 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         private LineAnnotation CreateLineModel(FractureLine fractureLine)
         {
             double k = (fractureLine.p2.Y - fractureLine.p1.Y) / (fractureLine.p2.X - fractureLine.p1.X);
-            if (k == 0d)
-            {
-                k = 0.5d;
-            }
             double b = fractureLine.p2.Y - k * fractureLine.p2.X;
             LineAnnotation annotation = new LineAnnotation();
             LinearAxis newAxis = new LinearAxis();
             annotation.Intercept = b;
             annotation.Slope = k;
             annotation.Color = OxyColors.Red;
-            annotation.MaximumX = fractureLine.p2.X;
-            annotation.MinimumX = fractureLine.p1.X;
+            SetSegment(annotation, fractureLine);
             annotation.LineStyle = OxyPlot.LineStyle.Solid;
             annotation.StrokeThickness = 2;
             return annotation;
+        }
+
+        /// <summary>
+        /// Clips the line to the X range of the segment, whichever end lies further east. A
+        /// segment with both ends at the same X, a north-south strike, has no slope and is drawn
+        /// as a vertical line between its two Y values.
+        /// </summary>
+        private static void SetSegment(LineAnnotation annotation, FractureLine fractureLine)
+        {
+            annotation.MaximumX = Math.Max(fractureLine.p1.X, fractureLine.p2.X);
+            annotation.MinimumX = Math.Min(fractureLine.p1.X, fractureLine.p2.X);
+            if (fractureLine.p1.X == fractureLine.p2.X)
+            {
+                annotation.Type = LineAnnotationType.Vertical;
+                annotation.X = fractureLine.p1.X;
+                annotation.MaximumY = Math.Max(fractureLine.p1.Y, fractureLine.p2.Y);
+                annotation.MinimumY = Math.Min(fractureLine.p1.Y, fractureLine.p2.Y);
+            }
         }
         #endregion
 

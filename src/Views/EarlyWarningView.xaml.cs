@@ -629,8 +629,9 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         /// </summary>
         private void Canvas_MouseWheel(object sender, MouseWheelEventArgs e)
         {
-            width = mainView.ActualWidth + e.Delta;
-            height = mainView.ActualHeight + e.Delta;
+            // Locals: the width and height fields keep the canvas size that Draw uses.
+            double width = mainView.ActualWidth + e.Delta;
+            double height = mainView.ActualHeight + e.Delta;
 
             if (height < 400)
                 height = 400;

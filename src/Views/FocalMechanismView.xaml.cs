@@ -195,6 +195,8 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                     // supplies Energy directly.
                     curMmEvent.SetEnergy();
                 }
+                // With no event found and none shown before there is nothing to draw.
+                if (curMmEvent == null) return;
                 //计算震源机制
                 ComputeFM(curMmEvent);
                 // Draw reads FocalType, Direction and Phases, so it has to run after ComputeFM has
@@ -425,9 +427,9 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                         if (phase.Count() > 0)
                         {
                             StationModel station = phase.First().Value;
-                            // Stations with a positive first motion are drawn red. All others,
-                            // including 0, are drawn black.
-                            if (item.Value > 0)
+                            // Stations are drawn as the solver counts them (CreateFM): red for a
+                            // positive first motion, 0 included, black for -1.
+                            if (item.Value != -1)
                             {
                                 DrawStation(dc, new Point((station.E - baseX) * drawUnit, (canvasHeightRange - (station.N - baseY)) * drawUnit), station.Name, stationSize, Brushes.Red);
                             }
@@ -690,8 +692,9 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         {
             // The wheel resizes the Viewbox by the wheel delta instead of changing the transform.
             // The size is kept at no less than 700 in both directions and recentred horizontally.
-            width = mainView.ActualWidth + e.Delta;
-            height = mainView.ActualHeight + e.Delta;
+            // Locals: the width and height fields keep the canvas size that Draw uses.
+            double width = mainView.ActualWidth + e.Delta;
+            double height = mainView.ActualHeight + e.Delta;
             if (height < 700)
                 height = 700;
             if (width < 700)

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using OxyPlot.Annotations;
 using Xunit;
 using Zenrozo.EWS.Client.FocalMechanism.Core;
 using Zenrozo.EWS.Client.FocalMechanism.Model;
+using Zenrozo.EWS.Client.PageModule.ViewModels;
 using Zenrozo.Microseismic.BaseLib.Models;
 
 namespace Zenrozo.EWS.Client.Tests
@@ -61,6 +64,31 @@ namespace Zenrozo.EWS.Client.Tests
             var map = new FMMap();
             map.posStation.Add("XYZ");
             Assert.Null(new ProcessCore(grid).ComputeResult(map));
+        }
+
+        [Fact]
+        public void TheMapDrawsEachFaultAlongItsStrikeAndTurnsTheOutlineByDirectionInDegrees()
+        {
+            // The drawing methods use no view-model state; the constructor needs a WPF dispatcher.
+            var vm = (FocalMechanismViewModel)RuntimeHelpers.GetUninitializedObject(typeof(FocalMechanismViewModel));
+            LineAnnotation Line(float x1, float y1, float x2, float y2) =>
+                vm.CreateStrikeSlipModel(new FractureLine { p1 = new FracturePoint(x1, y1), p2 = new FracturePoint(x2, y2) });
+
+            var northSouth = Line(5, 1, 5, 9);
+            Assert.Equal((LineAnnotationType.Vertical, 5d, 1d, 9d), (northSouth.Type, northSouth.X, northSouth.MinimumY, northSouth.MaximumY));
+            var eastWest = Line(1, 5, 9, 5);
+            Assert.Equal((0d, 5d), (eastWest.Slope, eastWest.Intercept));
+            var westward = Line(9, 1, 1, 9);
+            Assert.Equal((1d, 9d, -1d, 10d), (westward.MinimumX, westward.MaximumX, westward.Slope, westward.Intercept));
+
+            // Turned 45 degrees clockwise, as PointRotate turns the fault lines: the major axis
+            // (50) points south-east, the minor one (30) north-east.
+            var outline = vm.AddFocalMechaismModel(new MmEvent { X = 100, Y = 100, Direction = 45 }).Points;
+            double c = Math.Sqrt(0.5);
+            Assert.Equal(100 + 50 * c, outline[0].X, 3);
+            Assert.Equal(100 - 50 * c, outline[0].Y, 3);
+            Assert.Equal(100 + 30 * c, outline[50].X, 3);
+            Assert.Equal(100 + 30 * c, outline[50].Y, 3);
         }
     }
 }
