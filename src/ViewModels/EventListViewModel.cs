@@ -413,9 +413,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             if (File.Exists(dataFilePath + dataFileName + jsonStr))
             {
                 FileInfo fileInfo = new FileInfo(dataFilePath + dataFileName + jsonStr);
-                // An existing file counts as usable above 1024 bytes, but a freshly downloaded one
-                // only above 2000; anything at or below these sizes keeps the previous FocalType
-                // and Direction.
+                // A file counts as usable above 1024 bytes, whether it existed or was just
+                // downloaded; anything at or below that keeps the previous FocalType and Direction.
                 if (fileInfo.Length > 1024)
                 {
                     ComputeFM(curMmEvent);
@@ -431,7 +430,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 if (res > -1)
                 {
                     FileInfo fileInfo = new FileInfo(dataFilePath + dataFileName + jsonStr);
-                    if (fileInfo.Length > 2000)
+                    if (fileInfo.Length > 1024)
                     {
                         ComputeFM(curMmEvent);
                         curMmEvent.DominantFreq = GlobalData.GetDominFreq(eventTimeStr);
@@ -513,7 +512,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             var jsonFilePath = Path.Combine(GlobalConfig.ProjectConfig.MseedFilePath, datePath);
 
             // Stays 0 when the file already exists, so the parsing block below only runs right
-            // after a download that returns more than 2000.
+            // after a download that returns more than 1024.
             int fileSize = 0;
 
             // 如果文件不存在，异步下载文件
@@ -521,7 +520,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             {
                 fileSize = await DownloadJsonFile.DownloadAsync(downLoadStr, jsonFilePath, jsonStr, GlobalConfig.UseWaveDataTable);
             }
-            if (fileSize > 2000)
+            if (fileSize > 1024)
             {
                 // 使用异步文件读取
                 using (var sr = new StreamReader(Path.Combine(jsonFilePath, jsonStr), Encoding.UTF8, true, 1024))
@@ -674,7 +673,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
                             FileInfo fileInfo = new FileInfo(dataFilePath + dataFileName + jsonStr);
 
-                            if (fileInfo.Length > 2000)
+                            if (fileInfo.Length > 1024)
                             {
                                 ComputeFM(curMmEvent);
                                 curMmEvent.DominantFreq = GlobalData.GetDominFreq(eventTimeStr);

@@ -231,20 +231,19 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
                         MiddleEventCount = mies.Count();
 
-                        if (mies.Count > 0)
-                        {
-                            //地震图
-                            ReportPlanImage planImage = new ReportPlanImage();
-                            // Draws to the canvas's current ActualWidth/Height, so the view must
-                            // already be laid out. The old drawing is cleared before the new host
-                            // is added.
-                            planImage.Draw(mies, rView.canvasPlan.ActualWidth, rView.canvasPlan.ActualHeight);
-                            rView.canvasPlan.Children.Clear();
-                            rView.canvasPlan.Children.Add(planImage.host);
+                        // With no mid-energy event the plan and 3D views are drawn empty, so neither
+                        // keeps the previous search's events.
+                        //地震图
+                        ReportPlanImage planImage = new ReportPlanImage();
+                        // Draws to the canvas's current ActualWidth/Height, so the view must
+                        // already be laid out. The old drawing is cleared before the new host
+                        // is added.
+                        planImage.Draw(mies, rView.canvasPlan.ActualWidth, rView.canvasPlan.ActualHeight);
+                        rView.canvasPlan.Children.Clear();
+                        rView.canvasPlan.Children.Add(planImage.host);
 
-                            //中强事件 三维图
-                            CreateStereoChart(mies);
-                        }
+                        //中强事件 三维图
+                        CreateStereoChart(mies);
                     }
                 });
             }
@@ -267,10 +266,9 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     // DailyReportStartTime. For example, with a start time of 08:00:00 the day
                     // runs from 08:00:00 to 07:59:59 on the next calendar day.
                     DateTime st = new DateTime(TimeFC.Cond1.Year, TimeFC.Cond1.Month, TimeFC.Cond1.Day, dailyST.Hour, dailyST.Minute, dailyST.Second);
-                    // 24*60*60-1 = 86399 seconds, so the end bound is one second short of a full
-                    // day. SearchEvents compares with EventTime < end, which makes that bound
-                    // exclusive.
-                    var EWSevents = SearchEvents(st, st.AddSeconds(24 * 60 * 60 - 1));
+                    // The day ends where the next one starts. SearchEvents compares with
+                    // EventTime < end, which makes that bound exclusive.
+                    var EWSevents = SearchEvents(st, st.AddDays(1));
 
                     if (EWSevents != null)
                     {
@@ -285,19 +283,18 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
                         MiddleEventCount = mies.Count();
 
-                        if (mies.Count > 0)
-                        {
-                            //地震图
-                            ReportPlanImage planImage = new ReportPlanImage();
+                        // With no mid-energy event the plan and 3D views are drawn empty, so neither
+                        // keeps the previous search's events.
+                        //地震图
+                        ReportPlanImage planImage = new ReportPlanImage();
 
-                            planImage.Draw(mies, rView.canvasPlan.ActualWidth, rView.canvasPlan.ActualHeight);
+                        planImage.Draw(mies, rView.canvasPlan.ActualWidth, rView.canvasPlan.ActualHeight);
 
-                            rView.canvasPlan.Children.Clear();
-                            rView.canvasPlan.Children.Add(planImage.host);
+                        rView.canvasPlan.Children.Clear();
+                        rView.canvasPlan.Children.Add(planImage.host);
 
-                            //中强事件 三维图
-                            CreateStereoChart(mies);
-                        }
+                        //中强事件 三维图
+                        CreateStereoChart(mies);
                     }
                 });
             }
@@ -483,8 +480,9 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             _axisZPri3D.LabelsNumberFormat = "0000000";
             _axisZPri3D.AutoFormatLabels = false;
 
-            // A new chart is created on every query. The old one is released only by
-            // OnNavigatedFrom.
+            // A new chart is created on every query; the old one is released here, and the last
+            // one by OnNavigatedFrom.
+            StereoChart?.Dispose();
             StereoChart = new LightningChart();
             // All chart setup sits between BeginUpdate and EndUpdate, so the chart renders once
             // with the final state.
@@ -667,9 +665,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     {
                         FileInfo fileInfo = new FileInfo(datafolder + fn + mstr);
 
-                        // An existing file counts only if it is over 1024 bytes. A freshly
-                        // downloaded file must exceed 2000 bytes below. Smaller files are treated
-                        // as having no phase data.
+                        // A file counts only if it is over 1024 bytes, whether it existed or was
+                        // just downloaded below. Smaller files are treated as having no phase data.
                         if (fileInfo.Length > 1024)
                         {
                             ComputeFM(mmrst);
@@ -689,10 +686,10 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                         // its defaults.
                         if (retCode > -1)
                         {
-                            //判断文件大小是否超过2000字节
+                            //判断文件大小是否超过1kb
                             FileInfo fileInfo = new FileInfo(datafolder + fn + mstr);
 
-                            if (fileInfo.Length > 2000)
+                            if (fileInfo.Length > 1024)
                             {
                                 ComputeFM(mmrst);
 
@@ -705,14 +702,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
 
 
-                    Random rsR = new Random((int)DateTime.Parse(mmrst.EventTimeStr).Ticks);
-
                     int freqc = (int)mmrst.DominantFreq;
 
-                    if (mmrst.DominantFreq < 14)
-                    {
-                        freqc = rsR.Next(26, 80);
-                    }
                     griet.DominantFreq = freqc;
 
                     griet.SourceChara = (int)mmrst.FocalType;
@@ -720,8 +711,11 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     griet.Direction = mmrst.Direction;
 
                     // Energy is recomputed after the focal fields are filled, so callers get the
-                    // value from SetEnergy rather than the raw entity value.
+                    // value from SetEnergy rather than the raw entity value. The result table has
+                    // no energy column, so the energy filter, [Cond2, Cond1) like the others, is
+                    // applied here.
                     griet.SetEnergy();
+                    if (EnergyFC.IsUse && (griet.Energy < EnergyFC.Cond2 || griet.Energy >= EnergyFC.Cond1)) continue;
 
                     resEvents.Add(griet);
                 }
@@ -798,7 +792,9 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         /// <param name="fn"></param>
         public void ExportEventList(string fn)
         {
-            string fileModule = System.Environment.CurrentDirectory + "\\resources\\ReportEventListTemp.xlsx";
+            // The template ships beside the program; the save dialog may have moved the working
+            // folder.
+            string fileModule = AppDomain.CurrentDomain.BaseDirectory + "\\resources\\ReportEventListTemp.xlsx";
             IWorkbook workbook = null;
             #region /*读取模板文件*/
             using (FileStream fs = new FileStream(fileModule, FileMode.Open, FileAccess.ReadWrite))
@@ -928,7 +924,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         /// <param name="events"></param>
         public void ExportDayEventsReport(string fn, List<GridItemEventResult> events)
         {
-            string fileModule = System.Environment.CurrentDirectory + "\\resources\\ReportDayTemp.xlsx";
+            string fileModule = AppDomain.CurrentDomain.BaseDirectory + "\\resources\\ReportDayTemp.xlsx";
             IWorkbook workbook = null;
 
             #region /*读取模板文件*/

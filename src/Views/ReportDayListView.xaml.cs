@@ -105,40 +105,39 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         }
 
         /// <summary>
-        /// Controls are read in this order before searching; an unset date or a non-numeric energy
-        /// text throws here, before any query runs.
+        /// Controls are read in this order before searching; an unset date throws here, before any
+        /// query runs, and a non-numeric energy text keeps the previous threshold.
         /// </summary>
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
             ReportStartTime = dpSearchDate.SelectedDate.Value;
             ReportMaxML = nudMaxML.Value;
             ReportMinML = nudMinML.Value;
-            MiddleEnergy = double.Parse(tbMiddleEnergy.Text);
+            if (double.TryParse(tbMiddleEnergy.Text, out double middleEnergy)) MiddleEnergy = middleEnergy;
 
             SearchEvents = SearchDayList();
             if (SearchEvents != null)
             {
-                // With zero events the export button, count and charts keep their previous state.
-                if (SearchEvents.Count > 0)
-                {
-                    btnExport.IsEnabled = true;
-                    tbEventsCount.Text = SearchEvents.Count.ToString();
-                    oxyplotDayFreq.Model = CreateDayFreqImage(SearchEvents, ReportStartTime, ReportStartTime.ToString("D", culture));
+                // A day with no events is shown too: a count of 0 and empty charts, so nothing
+                // from the previous search stays.
+                btnExport.IsEnabled = true;
+                tbEventsCount.Text = SearchEvents.Count.ToString();
+                oxyplotDayFreq.Model = CreateDayFreqImage(SearchEvents, ReportStartTime, ReportStartTime.ToString("D", culture));
 
-                    canvasPlan.Children.Clear();
-                    ReportPlanImage rpi = new ReportPlanImage();
-                    // Uses the canvas's current ActualWidth/Height, which are 0 until the view has
-                    // been laid out.
-                    rpi.Draw(SearchEvents, canvasPlan.ActualWidth, canvasPlan.ActualHeight);
-                    canvasPlan.Children.Add(rpi.host);
-                  
-                    // A fresh stereogram object replaces the old chart in gridChart, so only one
-                    // LightningChart is ever hosted there.
-                    rsi = new ReportStereogramImage();
-                    rsi.DrawStereoImage(SearchEvents);
-                    gridChart.Children.Clear();
-                    gridChart.Children.Add(rsi.lightChart);
-                 }
+                canvasPlan.Children.Clear();
+                ReportPlanImage rpi = new ReportPlanImage();
+                // Uses the canvas's current ActualWidth/Height, which are 0 until the view has
+                // been laid out.
+                rpi.Draw(SearchEvents, canvasPlan.ActualWidth, canvasPlan.ActualHeight);
+                canvasPlan.Children.Add(rpi.host);
+              
+                // A fresh stereogram object replaces the old chart in gridChart, which is
+                // disposed, so only one LightningChart is ever hosted there.
+                rsi.lightChart.Dispose();
+                rsi = new ReportStereogramImage();
+                rsi.DrawStereoImage(SearchEvents);
+                gridChart.Children.Clear();
+                gridChart.Children.Add(rsi.lightChart);
             }
         }
         /// <summary>
@@ -165,11 +164,11 @@ namespace Zenrozo.EWS.Client.PageModule.Views
 
             string[] colors = new string[4] { "#052d6e", "#284a7e", "#ffa200", "#a66a00" };
 
-            // Row labels follow DailyReportStartTime; if it starts at 8:00, row 0 reads "8时" and
-            // row 23 "7时", while the counts below are taken from statDate.
+            // Row labels follow statDate, the hour the counts below start from; the day list
+            // starts at midnight, so row 0 reads "0时".
             for (int i = 0; i < 24; i++)
             {
-                plotImage.categoryAxes.Labels.Add(GlobalConfig.DailyReportStartTime.AddHours(i).Hour.ToString()+"时");
+                plotImage.categoryAxes.Labels.Add(statDate.AddHours(i).Hour.ToString()+"时");
             }
 
             // Levels are added in reverse, so the last level in the list is the first series.
@@ -247,8 +246,8 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                     if (File.Exists(filepath + filename + jsonString))
                     {
                         FileInfo fi = new FileInfo(filepath + filename + jsonString);
-                        // A local file counts only above 1024 bytes, yet a freshly downloaded one
-                        // must exceed 2000 bytes; smaller files leave the defaults.
+                        // A file counts only above 1024 bytes, local or freshly downloaded;
+                        // smaller files leave the defaults.
                         if (fi.Length > 1024 * 1)
                         {
                             EventFunc.ComputeFM(e);
@@ -264,7 +263,7 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                         if (ret> -1)
                         {
                             FileInfo fi = new FileInfo(filepath + filename + jsonString);
-                            if (fi.Length > 2000)
+                            if (fi.Length > 1024 * 1)
                             {
                                 EventFunc.ComputeFM(e);
                                 e.DominantFreq = GlobalData.GetDominFreq(eventtime);
@@ -291,7 +290,7 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         /// </summary>
         public void SaveImageToFile(System.Windows.Controls.Grid grid, string fileName)
         {
-            FileStream fs = new FileStream(fileName, FileMode.Create);
+            using FileStream fs = new FileStream(fileName, FileMode.Create);
             //提高点的像素会提高图片转换的精度   
             RenderTargetBitmap bmp = new RenderTargetBitmap((int)grid.ActualWidth, (int)grid.ActualHeight, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
             bmp.Render(grid);

@@ -23,8 +23,8 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         private void btnCapture_Click(object sender, RoutedEventArgs e)
         {
             // Resolves ReportDayListView twice; the module registers it once, so both are the
-            // day-list page the user opened.
-            _conprovider.Resolve<ReportDayListView>().SaveImageToFile(_conprovider.Resolve<ReportDayListView>().gridChart, @"e:\p004.png");
+            // day-list page the user opened. The picture is written beside the program.
+            _conprovider.Resolve<ReportDayListView>().SaveImageToFile(_conprovider.Resolve<ReportDayListView>().gridChart, System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "p004.png"));
         }
     }
 }

@@ -16,6 +16,11 @@ using Zenrozo.EWS.Client.PageModule.ViewModels;
 
 namespace Zenrozo.EWS.Client.Tests
 {
+    /// <summary>Runs alone: the export test moves the working folder, the search test writes result rows.</summary>
+    [CollectionDefinition("alone", DisableParallelization = true)]
+    public class AloneCollection { }
+
+    [Collection("alone")]
     public class ReportAndQueueTests
     {
         [Fact]
@@ -41,8 +46,9 @@ namespace Zenrozo.EWS.Client.Tests
         [Fact]
         public void TheEventListExportFillsTheShippedTemplate()
         {
-            // The code reads the template at this Windows-style path; elsewhere it is one file name.
-            string template = Environment.CurrentDirectory + "\\resources\\ReportEventListTemp.xlsx";
+            // The code reads the template beside the program at this Windows-style path; elsewhere
+            // it is one file name.
+            string template = AppContext.BaseDirectory + "\\resources\\ReportEventListTemp.xlsx";
             if (!File.Exists(template))
                 File.Copy(Path.Combine(AppContext.BaseDirectory, "resources", "ReportEventListTemp.xlsx"), template);
             var vm = new ReportViewModel(new EventAggregator());
@@ -50,7 +56,11 @@ namespace Zenrozo.EWS.Client.Tests
             vm.SelectResult.Add(new GridItemEventResult { EventID = 8, EventTime = "2023-04-01 09:00:00.000", Energy = 50 });
             string fn = Db.TempDir() + "list.xlsx";
 
-            vm.ExportEventList(fn);
+            // As after the save dialog, the working folder is the one the file went to.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetDirectoryName(fn);
+            try { vm.ExportEventList(fn); }
+            finally { Environment.CurrentDirectory = cwd; }
 
             var book = new XSSFWorkbook(fn);
             ISheet list = book.GetSheet("Sheet1"), stat = book.GetSheet("Sheet2");
@@ -60,6 +70,27 @@ namespace Zenrozo.EWS.Client.Tests
             Assert.Null(list.GetRow(4));
             Assert.Equal(new[] { 1d, 1d, 0d, 0d }, Enumerable.Range(1, 4).Select(k => stat.GetRow(5).GetCell(k).NumericCellValue));
             Assert.Equal("50%", stat.GetRow(6).GetCell(1).StringCellValue);
+        }
+
+        [Fact]
+        public void TheReportSearchAppliesTheEnergyRangeAndKeepsTheComputedFrequency()
+        {
+            Db.Exec("delete from realtime_result where EventTime>='2023-05-01' and EventTime<'2023-05-02'");
+            Db.Exec("delete from wave_data where EventTime>='2023-05-01' and EventTime<'2023-05-02'");
+            foreach (var (time, ml) in new[] { ("2023-05-01 10:00:00.000", -1.0), ("2023-05-01 11:00:00.000", 0.0) })
+                Db.Exec("insert into realtime_result (EventTime, X, Y, Z, ML) values (@t, 1000, 1000, -500, @ml)", ("@t", time), ("@ml", ml));
+            // Two semi-periods are too few for a dominant frequency: GetDominFreq gives 0.
+            string json = "[{\"phases\":[" + string.Join(",", Enumerable.Repeat("{\"id\":\"HA.AAA\",\"fmd_semi_period\":0.02,\"pad\":\"" + new string('.', 600) + "\"}", 2)) + "]}]";
+            Db.AddWave("2023-05-01 10:00:00.000", System.Text.Encoding.UTF8.GetBytes(json), new byte[0]);
+            var vm = new ReportViewModel(new EventAggregator());
+            vm.EnergyFC.IsUse = true;
+            vm.EnergyFC.Cond1 = 20000;
+            vm.EnergyFC.Cond2 = 1000;
+
+            var events = vm.SearchEvents(new DateTime(2023, 5, 1), new DateTime(2023, 5, 2));
+
+            var e = Assert.Single(events);
+            Assert.Equal((2291d, 0), (e.Energy, e.DominantFreq));
         }
 
         [Fact]
