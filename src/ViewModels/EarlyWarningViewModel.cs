@@ -240,12 +240,12 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             _ea = ea;
             _searchMsEventBLL = searchMsEventBLL;
             ShowEvents = new ObservableCollection<MmEventEntity>();
-            // Initial loading is started without being awaited, so any exception from it is not
-            // observed here.
+            // Initial loading runs on the thread pool and changes the bound collections through
+            // the dispatcher; a failure is logged.
             Task.Run(async () =>
             {
                 await InitEventList();
-            });
+            }).ContinueWith(t => _logHelper.Error(this, "初始化，" + t.Exception), TaskContinuationOptions.OnlyOnFaulted);
             //时间刷新事件
             _ea.GetEvent<UpdateEventFrequencyEvent>().Subscribe(u =>
             {
@@ -400,15 +400,18 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             {
                 st = GlobalConfig.DStartTime;
             }
-            for (int i = 0; i <= TableShowCount - 1; i++)
+            _dispatcher.Invoke(() =>
             {
-                var time = st.AddMinutes(i);
-                string timeStr = time.ToString("HH:mm");
-                EventFreLabels.Add(timeStr);
-                this.EventMLLabels.Add(i.ToString());
-                this.EventEnergyLabels.Add(i.ToString());
-                this.EventDominantFreqLabels.Add(i.ToString());
-            }
+                for (int i = 0; i <= TableShowCount - 1; i++)
+                {
+                    var time = st.AddMinutes(i);
+                    string timeStr = time.ToString("HH:mm");
+                    EventFreLabels.Add(timeStr);
+                    this.EventMLLabels.Add(i.ToString());
+                    this.EventEnergyLabels.Add(i.ToString());
+                    this.EventDominantFreqLabels.Add(i.ToString());
+                }
+            });
 
             // The counts must follow the labels, and the event query comes last. Both run on the
             // thread pool from the constructor.
@@ -427,10 +430,10 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 // Each point counts the events in the hour ending at st. st then moves forward a
                 // minute, giving TableShowCount sliding one-hour counts.
                 int statCount = await _searchMsEventBLL.StatEventCountAsync(st.AddSeconds(-3600), st);
-                ListEventFre.Add(new ObservableValue(statCount));
+                _dispatcher.Invoke(() => ListEventFre.Add(new ObservableValue(statCount)));
                 st = st.AddMinutes(1);
             }
-            EventFreMaxY = (int)ListEventFre.Max(le => le.Value) + 4;
+            _dispatcher.Invoke(() => EventFreMaxY = (int)ListEventFre.Max(le => le.Value) + 4);
         }
         private async Task QueryEvent()
         {
@@ -443,18 +446,24 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 // The download calls this back with the event. The dominant frequency is read from
                 // the JSON file that the download leaves behind.
                 int p = GlobalData.GetDominFreq(s.EventTime);
-                ListDominantFreq.Add(new ObservableValue(p));
+                _dispatcher.Invoke(() => ListDominantFreq.Add(new ObservableValue(p)));
             };
             for (int i = 0; i < giers.Count; i++)
             {
                 giers[i].SetEnergy();
                 await _searchMsEventBLL.DownloadJsonDataAsync(giers[i], GlobalConfig.ProjectConfig.MseedFilePath+"\\", callback);
-                ListML.Add(new ObservableValue(giers[i].ML));
-                ListEnergy.Add(new ObservableValue(CalEnergy(giers[i].ML)));
+                _dispatcher.Invoke(() =>
+                {
+                    ListML.Add(new ObservableValue(giers[i].ML));
+                    ListEnergy.Add(new ObservableValue(CalEnergy(giers[i].ML)));
+                });
             }
-            // The energy axis is rounded up to the next thousand, so 2291 becomes 3000. Max needs
-            // at least one event, or it throws.
-            EnergyMaxY = (int)(Math.Ceiling(ListEnergy.Max(le => le.Value) / 1000) * 1000);
+            // The energy axis is rounded up to the next thousand, so 2291 becomes 3000. With no
+            // event the axis keeps its starting maximum.
+            _dispatcher.Invoke(() =>
+            {
+                if (ListEnergy.Count > 0) EnergyMaxY = (int)(Math.Ceiling(ListEnergy.Max(le => le.Value) / 1000) * 1000);
+            });
         }
 
         private void DownloadWaveDataTask(string eventTimeStr, string tableName)
@@ -835,7 +844,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                                         continue;
                                     }
                                     if (dxfText.AlignmentPoint1.X >= GlobalConfig.ProjectConfig.WorkArea.EMin && dxfText.AlignmentPoint1.X <= GlobalConfig.ProjectConfig.WorkArea.EMax &&
-                                   dxfText.AlignmentPoint1.Y >= GlobalConfig.ProjectConfig.WorkArea.NMin && dxfText.AlignmentPoint1.Y <= GlobalConfig.ProjectConfig.WorkArea.EMax)
+                                   dxfText.AlignmentPoint1.Y >= GlobalConfig.ProjectConfig.WorkArea.NMin && dxfText.AlignmentPoint1.Y <= GlobalConfig.ProjectConfig.WorkArea.NMax)
                                     {
                                         ChartAnnotationCollection.Add(CreateDxfText((DxfText)entity, "cad-text", 12, cad.LayerHeight));
                                     }

@@ -217,22 +217,25 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             }).ContinueWith((Task t) =>
             {
                 // The continuation runs whether the preload succeeded or failed, so IsInitializing
-                // always clears.
+                // always clears; a failure is logged.
+                if (t.IsFaulted) this._logHelper.Error(this, "预加载，" + t.Exception);
                 GlobalConfig.IsInitializing = false;
             });
         }
         /// <summary>
         /// 启动任务
         /// </summary>
-        private void StartMonitorning()
+        private async void StartMonitorning()
         {
             // The IsRunning flag is expected to have been toggled before this command runs. When
-            // it is false, this waits for the running loops to see the flag and exit.
+            // it is false, this waits, without holding the UI thread that the loops' callbacks
+            // invoke, for the running loops to see the flag and exit; their failures are already
+            // logged.
             if (!GlobalData.IsRunning)
             {
                 this._logHelper.Debug(this, "===========End==============>>>");
-                Task.WaitAll(GlobalData.TaskList.ToArray());
-                Task.Delay(2000);
+                try { await Task.WhenAll(GlobalData.TaskList.ToArray()); } catch (Exception) { }
+                await Task.Delay(2000);
             }
             else
             {
@@ -241,8 +244,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 AlarmedEventCount = 0;
                 SystemRunTime = DateTime.Now;
                 DateTime eventFreqTime = DateTime.Now;
-                // 创建一个后台线程对象
-                var task1 = Task.Factory.StartNew(new Action(async () =>
+                // 创建一个后台线程对象; Task.Run keeps each task running until its loop ends
+                var task1 = Task.Run(async () =>
                 {
                     /*先查询出最右边一个坐标的最后一条事件记录，以后每间隔3秒查询该时间后发生的事件并通知界面更新（预警线程）*/
                     if (GlobalConfig.IsDesign)
@@ -254,9 +257,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                         {
                             try
                             {
-                                // The awaited value is the inner task, which is not itself
-                                // awaited, so the query and downloads can overlap the next
-                                // iteration, and their exceptions are not caught here.
+                                // The query and downloads finish before the next iteration
+                                // (Unwrap), and their exceptions are caught here.
                                 await Task.Delay(500).ContinueWith(async (Task t) =>
                                 {
                                     List<GridItemEventResult> events = searchMsEventBLL.GetGridEvents(alarmEndTime, alarmEndTime.AddHours(1), -3, 0);
@@ -268,7 +270,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                                     // and alarmEndTime also serves as "now" for plane validity
                                     // during replay.
                                     alarmEndTime = alarmEndTime.AddMinutes(60);
-                                });
+                                }).Unwrap();
                             }
                             catch (Exception e)
                             {
@@ -282,13 +284,17 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     else
                     {
                         // Live polling is seeded with the newest stored event so that only later
-                        // IDs are fetched. Index 0 throws if the store returns no events.
-                        var lastEvent = searchMsEventBLL.GetLastTopEvents(1)[0];
-                        GlobalData.ListAlarmEventId.Add(lastEvent.EventID);
-                        GlobalData.LastEvent = new GridItemEventResult();
-                        GlobalData.LastEvent.EventID = lastEvent.EventID;
-                        GlobalData.LastEvent.EventTime = lastEvent.EventTime;
-                        GlobalData.LastEvent.OTime = DateTime.Parse(lastEvent.EventTime);
+                        // IDs are fetched. An empty store keeps LastEvent, so every event that
+                        // arrives is fetched.
+                        var lastEvent = searchMsEventBLL.GetLastTopEvents(1).FirstOrDefault();
+                        if (lastEvent != null)
+                        {
+                            GlobalData.ListAlarmEventId.Add(lastEvent.EventID);
+                            GlobalData.LastEvent = new GridItemEventResult();
+                            GlobalData.LastEvent.EventID = lastEvent.EventID;
+                            GlobalData.LastEvent.EventTime = lastEvent.EventTime;
+                            GlobalData.LastEvent.OTime = DateTime.Parse(lastEvent.EventTime);
+                        }
                         while (GlobalData.IsRunning)
                         {
                             try
@@ -301,7 +307,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                                     {
                                         await searchMsEventBLL.DownloadJsonDataAsync(item, dataFilePath, NotifyView);
                                     }
-                                });
+                                }).Unwrap();
                                 #endregion
                             }
                             catch (Exception e)
@@ -311,9 +317,9 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                             }
                         }
                     }
-                }));
+                });
                 //后台线程执行统计数据更新线程
-                var task2 = Task.Factory.StartNew(new Action(async () =>
+                var task2 = Task.Run(async () =>
                 {
                     if (GlobalConfig.IsDesign)
                     {
@@ -332,7 +338,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                                     int StatCount = await this.searchMsEventBLL.StatEventCountAsync(st, et);
                                     this._ea.GetEvent<UpdateEventFrequencyEvent>().Publish(StatCount);
                                     eventFreqTime = eventFreqTime.AddSeconds(3600);
-                                });
+                                }).Unwrap();
                             }
                             catch (Exception ex)
                             {
@@ -359,7 +365,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                                     // and each later count covers the hour before the previous
                                     // tick.
                                     eventFreqTime = DateTime.Now;
-                                });
+                                }).Unwrap();
                             }
                             catch (Exception ex)
                             {
@@ -368,9 +374,9 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                             }
                         }
                     }
-                }));
+                });
                 /*后台线程执行开始时间任务*/
-                var task3 = Task.Factory.StartNew(new Action(async () =>
+                var task3 = Task.Run(async () =>
                 {
                     while (GlobalData.IsRunning)
                     {
@@ -378,7 +384,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                         RunSpan = ts.Days.ToString() + "天" + ts.Hours.ToString() + "小时" + ts.Minutes.ToString() + "分" + ts.Seconds.ToString() + "秒";
                         await Task.Delay(1000);
                     }
-                }));
+                });
                 GlobalData.TaskList.Add(task1);
                 GlobalData.TaskList.Add(task2);
                 GlobalData.TaskList.Add(task3);
@@ -416,10 +422,11 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 /*中间处理*/
                 gier.DominantFreq = GlobalData.GetDominFreq(gier.EventTime);
                 #region 车间级预警
-                // Received events are aged out by wall-clock time against EventShowTimeout.
-                // Removal runs backwards over the filtered copy, so the source list is never
-                // changed while it is being enumerated.
-                var olderEventFilter = GlobalData.ReceivedEvents.FindAll(re => (DateTime.Now - DateTime.Parse(re.EventTime)).TotalSeconds >= GlobalData.EventShowTimeout);
+                // Received events are aged out against EventShowTimeout, by the replay clock
+                // (alarmEndTime) in replay and by wall-clock time live, as the planes are. Removal
+                // runs backwards over the filtered copy, so the source list is never changed while
+                // it is being enumerated.
+                var olderEventFilter = GlobalData.ReceivedEvents.FindAll(re => ((GlobalConfig.IsDesign ? alarmEndTime : DateTime.Now) - DateTime.Parse(re.EventTime)).TotalSeconds >= GlobalData.EventShowTimeout);
                 if (olderEventFilter.ToArray().Length > 0)
                 {
                     for (int i = olderEventFilter.ToArray().Length - 1; i >= 0; i--)
@@ -545,7 +552,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                             GlobalData.unbrokenSameFocalList.Add(pln.MaxUnbrokenSameFocalCount);
                         }
                         //统计出连续时间段中最大连续震源相同事件计数次数
-                        if (pln.MaxUnbrokenSameFocalCount < GlobalData.maxUnbrokenFocal)
+                        if (pln.MaxUnbrokenSameFocalCount > GlobalData.maxUnbrokenFocal)
                         {
                             GlobalData.maxUnbrokenFocal = pln.MaxUnbrokenSameFocalCount;
                         }
@@ -567,8 +574,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     }
                 }
                 // Thresholds are strict: 41 or more gives level 4, 31 to 40 level 3, 21 to 30
-                // level 2, and 11 to 20 level 1. A value of 10 or less changes nothing, so the
-                // previous level stays. Each First throws if the level file lacks that level.
+                // level 2, and anything lower, no valid plane included, falls back to level 1.
+                // Each First throws if the level file lacks that level.
                 if (tmpDangerLevel > 40)
                 {
                     CurAlarmLevel = ListAlarmLevel.First(la => la.Level == 4);
@@ -581,7 +588,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 {
                     CurAlarmLevel = ListAlarmLevel.First(la => la.Level == 2);
                 }
-                else if (tmpDangerLevel > 10)
+                else
                 {
                     CurAlarmLevel = ListAlarmLevel.First(la => la.Level == 1);
                 }

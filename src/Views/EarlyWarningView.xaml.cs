@@ -117,13 +117,11 @@ namespace Zenrozo.EWS.Client.PageModule.Views
             EventShowTotalSeconds = int.Parse(ConfigurationManager.AppSettings["EventShowTotalSeconds"].ToString());
 
             _handleDataGenerated = rpi.DrawGierInTime;
-            // Events may be published off the UI thread, so drawing is marshalled onto the
-            // dispatcher with Invoke. The call blocks the publisher until the received events are
-            // redrawn with the current canvas size.
-            this._ea.GetEvent<UpdateReceivedEventMessage>().Subscribe(u => this._dispatcher.Invoke(this._handleDataGenerated, new object[]
-            {
-                GlobalData.ReceivedEvents, this.canvas.ActualWidth, this.canvas.ActualHeight, this.EventShowTotalSeconds, DateTime.Now
-            }));
+            // Events may be published off the UI thread, so drawing, and reading the canvas size,
+            // is marshalled onto the dispatcher with Invoke. The call blocks the publisher until
+            // the received events are redrawn with the current canvas size.
+            this._ea.GetEvent<UpdateReceivedEventMessage>().Subscribe(u => this._dispatcher.Invoke(() => this._handleDataGenerated(
+                GlobalData.ReceivedEvents, this.canvas.ActualWidth, this.canvas.ActualHeight, this.EventShowTotalSeconds, DateTime.Now)));
 
             // Selecting an alarm event flashes its marker three times.
             _ea.GetEvent<SelectAlarmEventMessage>().Subscribe(aem => { ClickEventInListStoryBoard(aem, 3); });
@@ -527,13 +525,12 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                                 case "HATCH":
                                     DxfHatch hatch = (DxfHatch)item;
 
-                                    // Only the first boundary path of a hatch is read. Each edge
-                                    // is cast to a line edge, so a hatch with any other edge type
-                                    // throws here.
+                                    // Only the first boundary path of a hatch is read, and only
+                                    // its line edges; an arc or other edge type is skipped.
                                     foreach (DxfHatch.BoundaryPath.Edge edge in hatch.BoundaryPaths[0].Edges)
                                     {
 
-                                        DxfHatch.BoundaryPath.LineEdge line = (DxfHatch.BoundaryPath.LineEdge)edge;
+                                        if (!(edge is DxfHatch.BoundaryPath.LineEdge line)) continue;
 
                                         double x1 = canvasLeft + (line.Start.X - baseX) * drawUnit;
                                         double y1 = canvasTop + (canvasHeightRange - (line.Start.Y - baseY)) * drawUnit;
@@ -545,6 +542,11 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                                     }
                                     break;
 
+                            }
+                            // The collected points are joined in order into the lines DrawDwg draws.
+                            for (int i = 1; i < points.Count; i++)
+                            {
+                                layer.LineCollection.Add(new CadLine { drawPoint0 = points[i - 1], drawPoint1 = points[i] });
                             }
                         }
 

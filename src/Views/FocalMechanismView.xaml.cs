@@ -568,12 +568,11 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                                 break;
                             case "HATCH":
                                 DxfHatch hatch = (DxfHatch)entity;
-                                // Only the first boundary path is used. Every edge is cast to
-                                // LineEdge, so an arc or other edge type throws
-                                // InvalidCastException.
+                                // Only the first boundary path is used, and only its line edges;
+                                // an arc or other edge type is skipped.
                                 foreach (var edge in hatch.BoundaryPaths[0].Edges)
                                 {
-                                    DxfHatch.BoundaryPath.LineEdge s = (DxfHatch.BoundaryPath.LineEdge)edge;
+                                    if (!(edge is DxfHatch.BoundaryPath.LineEdge s)) continue;
                                     points.Add(new Point(s.Start.X, s.Start.Y));
                                     points.Add(new Point(s.End.X, s.End.Y));
                                 }
