@@ -244,7 +244,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 AlarmedEventCount = 0;
                 SystemRunTime = DateTime.Now;
                 DateTime eventFreqTime = DateTime.Now;
-                // 创建一个后台线程对象; Task.Run keeps each task running until its loop ends
+                // 创建一个后台线程对象
+                // Task.Run gives the task of the whole loop, which the stop branch awaits.
                 var task1 = Task.Run(async () =>
                 {
                     /*先查询出最右边一个坐标的最后一条事件记录，以后每间隔3秒查询该时间后发生的事件并通知界面更新（预警线程）*/
