@@ -112,7 +112,7 @@ namespace Zenrozo.EWS.Client.PageModule.Common
             if (result == null)
                 return;
             // SourceChara holds the focal type as its integer value.
-            eventResult.SourceChara = ((int)result.FocalType);
+            eventResult.SourceChara = (int)result.FocalType;
             eventResult.Direction = result.Direction;
             
         }

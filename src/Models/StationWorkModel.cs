@@ -71,8 +71,7 @@ namespace Zenrozo.EWS.Client.PageModule.Models
                     {
                         for (int j = 0; j < SingleFileLength; j++)
                         {
-                            int jj = j;
-                            Stations[ii].cz.Enqueue(cm.datas[jj]);
+                            Stations[ii].cz.Enqueue(cm.datas[j]);
                         }
                     }
                 }
@@ -98,14 +97,13 @@ namespace Zenrozo.EWS.Client.PageModule.Models
             string[] words = context.Split('\n');
             for (int i = 0; i < SingleFileLength; i++)
             {
-                int ii = i;
                 // Lines that fail to parse count as 0 and, being below 30000, become 32400.
-                double valueZ = (double.TryParse(words[ii + 1], out double value) ? value : 0);
+                double valueZ = (double.TryParse(words[i + 1], out double value) ? value : 0);
                 // Values under 30000 are replaced by 32400, e.g. 12000 becomes 32400 and 31000
                 // stays.
                 if (valueZ < 30000)
                 {
-                    cm.datas[ii] = 32400;
+                    cm.datas[i] = 32400;
                 }
                 else
                 {
@@ -123,7 +121,6 @@ namespace Zenrozo.EWS.Client.PageModule.Models
         /// <param name="sm"></param>
         public void Writer(StationModel sm)
         {
-            List<double> es2 = new List<double>();
             // The file is loaded only when the Z queue is empty, so a filled queue is never topped
             // up.
             if (sm.cz.IsEmpty)
@@ -134,10 +131,9 @@ namespace Zenrozo.EWS.Client.PageModule.Models
                 {
                     for (int i = 0; i < SingleFileLength; i++)
                     {
-                        int ii = i;
                         // When parsing fails, the Average of the queue so far is used, or 0 while
                         // the queue is still empty.
-                        int valueZ = (int)(int.TryParse(words[ii + 1], out int value) ? value : sm.cz.DefaultIfEmpty().Average());
+                        int valueZ = (int)(int.TryParse(words[i + 1], out int value) ? value : sm.cz.DefaultIfEmpty().Average());
                         // Z values of 30000 and up are dropped, so the Z queue can end up shorter
                         // than the E and N queues.
                         if (valueZ < 30000)
@@ -146,17 +142,15 @@ namespace Zenrozo.EWS.Client.PageModule.Models
 
                     for (int i = 0; i < SingleFileLength; i++)
                     {
-                        int ii = i;
                         // The E block starts at line 30003, two lines past the end of the Z block.
-                        int valueC = (int)(int.TryParse(words[ii + 30_003], out int value) ? value : sm.ce.DefaultIfEmpty().Average());
+                        int valueC = (int)(int.TryParse(words[i + 30_003], out int value) ? value : sm.ce.DefaultIfEmpty().Average());
                         sm.ce.Enqueue(valueC);
                     }
 
                     for (int i = 0; i < SingleFileLength; i++)
                     {
-                        int ii = i;
                         // The N block starts at line 60004.
-                        int valueN = (int)(int.TryParse(words[ii + 60_004], out int value) ? value : sm.cn.DefaultIfEmpty().Average());
+                        int valueN = (int)(int.TryParse(words[i + 60_004], out int value) ? value : sm.cn.DefaultIfEmpty().Average());
                         sm.cn.Enqueue(valueN);
                     }
                 }
@@ -175,17 +169,13 @@ namespace Zenrozo.EWS.Client.PageModule.Models
         public double[] Reader(StationModel sm, int cnt)
         {
             var datas = new double[cnt];
-            var datar = new List<int>();
-            List<int> datas2 = new List<int>();
-            List<int> datas3 = new List<int>();
             lock (_lock)
             {
                 for (int i = 0; i < datas.Length; i++)
                 {
-                    int ii = i;
                     // When the queue runs dry TryDequeue leaves 0, so the returned array is always
                     // cnt long with zeros padding the tail.
-                    sm.cz.TryDequeue(out datas[ii]);
+                    sm.cz.TryDequeue(out datas[i]);
                 }
             }
             return datas;

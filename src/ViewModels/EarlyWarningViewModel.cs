@@ -93,8 +93,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 // A count in seconds is split into hours, minutes and seconds. For example, 3725
                 // becomes 1小时2分5秒.
                 double h = Math.Floor((double)_runInt / 3600);
-                double m = Math.Floor((_runInt - (h * 3600)) / (double)60);
-                double s = Math.Floor((_runInt - (h * 3600)) % (double)60);
+                double m = Math.Floor((_runInt - (h * 3600)) / 60);
+                double s = Math.Floor((_runInt - (h * 3600)) % 60);
                 RunSpan = h + "小时" + m + "分" + s + "秒";
             }
         }

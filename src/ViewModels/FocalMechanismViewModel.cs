@@ -373,8 +373,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine1.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine1.p2, CurMmEvent.Direction);
 
-                    fractureLine1.p1 = new FracturePoint((float)p1.X, (float)p1.Y);
-                    fractureLine1.p2 = new FracturePoint((float)p2.X, (float)p2.Y);
+                    fractureLine1.p1 = new FracturePoint(p1.X, p1.Y);
+                    fractureLine1.p2 = new FracturePoint(p2.X, p2.Y);
 
                     //目前由于旋转出来的坐标不会在一个点，所以只能取一部分拟合
 
@@ -388,8 +388,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine2.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine2.p2, CurMmEvent.Direction);
 
-                    fractureLine2.p1 = new FracturePoint((float)p1.X, (float)p1.Y);
-                    fractureLine2.p2 = new FracturePoint((float)p2.X, (float)p2.Y);
+                    fractureLine2.p1 = new FracturePoint(p1.X, p1.Y);
+                    fractureLine2.p2 = new FracturePoint(p2.X, p2.Y);
 
                     PlotModel.Annotations.Add(CreateStrikeSlipModel(fractureLine2));
 
@@ -404,8 +404,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine3.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine3.p2, CurMmEvent.Direction);
 
-                    fractureLine3.p1 = new FracturePoint((float)p1.X, (float)p1.Y);
-                    fractureLine3.p2 = new FracturePoint((float)p2.X, (float)p2.Y);
+                    fractureLine3.p1 = new FracturePoint(p1.X, p1.Y);
+                    fractureLine3.p2 = new FracturePoint(p2.X, p2.Y);
 
                     PlotModel.Annotations.Add(CreateDipSlipModel(fractureLine3));
                     break;
@@ -440,8 +440,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine6.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine6.p2, CurMmEvent.Direction);
 
-                    fractureLine6.p1 = new FracturePoint((float)p1.X, (float)p1.Y);
-                    fractureLine6.p2 = new FracturePoint((float)p2.X, (float)p2.Y);
+                    fractureLine6.p1 = new FracturePoint(p1.X, p1.Y);
+                    fractureLine6.p2 = new FracturePoint(p2.X, p2.Y);
 
                     //目前由于旋转出来的坐标不会在一个点，所以只能取一部分拟合
 
@@ -455,8 +455,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     p1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine8.p1, CurMmEvent.Direction);
                     p2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine8.p2, CurMmEvent.Direction);
 
-                    fractureLine8.p1 = new FracturePoint((float)p1.X, (float)p1.Y);
-                    fractureLine8.p2 = new FracturePoint((float)p2.X, (float)p2.Y);
+                    fractureLine8.p1 = new FracturePoint(p1.X, p1.Y);
+                    fractureLine8.p2 = new FracturePoint(p2.X, p2.Y);
 
                     PlotModel.Annotations.Add(CreateStrikeSlipModel(fractureLine8));
 
@@ -752,8 +752,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             var t1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine1.p1, CurMmEvent.Direction);
             var t2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine1.p2, CurMmEvent.Direction);
 
-            fractureLine1.p1 = new FracturePoint((float)t1.X, (float)t1.Y);
-            fractureLine1.p2 = new FracturePoint((float)t2.X, (float)t2.Y);
+            fractureLine1.p1 = new FracturePoint(t1.X, t1.Y);
+            fractureLine1.p2 = new FracturePoint(t2.X, t2.Y);
             PlotModel.Annotations.Add(CreateStrikeSlipModel(fractureLine1));
 
             FractureLine fractureLine2 = new FractureLine();
@@ -763,8 +763,8 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             t1 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine2.p1, CurMmEvent.Direction);
             t2 = PointRotate(new FracturePoint((float)(CurMmEvent.X - EAxisMin), (float)(CurMmEvent.Y - NAxisMin)), fractureLine2.p2, CurMmEvent.Direction);
 
-            fractureLine2.p1 = new FracturePoint((float)t1.X, (float)t1.Y);
-            fractureLine2.p2 = new FracturePoint((float)t2.X, (float)t2.Y);
+            fractureLine2.p1 = new FracturePoint(t1.X, t1.Y);
+            fractureLine2.p2 = new FracturePoint(t2.X, t2.Y);
 
             PlotModel.Annotations.Add(CreateStrikeSlipModel(fractureLine2));
         }

@@ -884,25 +884,25 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             int level1 = SelectResult.Count(sr => sr.Energy <= 100);
             sheet2.GetRow(5).CreateCell(1).SetCellValue(level1);
             sheet2.GetRow(5).Cells[1].CellStyle = cellStyle2;
-            double level1Rate = (double)level1 / (double)SelectResult.Count;
+            double level1Rate = (double)level1 / SelectResult.Count;
             sheet2.GetRow(6).CreateCell(1).SetCellValue(Math.Round((level1Rate * 100), 2) + "%");
             sheet2.GetRow(6).Cells[1].CellStyle = cellStyle2;
             int level2 = SelectResult.Count(sr => sr.Energy > 100 && sr.Energy <= 1000);
             sheet2.GetRow(5).CreateCell(2).SetCellValue(level2);
             sheet2.GetRow(5).Cells[2].CellStyle = cellStyle2;
-            double level2Rate = (double)level2 / (double)SelectResult.Count;
+            double level2Rate = (double)level2 / SelectResult.Count;
             sheet2.GetRow(6).CreateCell(2).SetCellValue(Math.Round((level2Rate * 100), 2) + "%");
             sheet2.GetRow(6).Cells[2].CellStyle = cellStyle2;
             int level3 = SelectResult.Count(sr => sr.Energy > 1000 && sr.Energy <= 10000);
             sheet2.GetRow(5).CreateCell(3).SetCellValue(level3);
             sheet2.GetRow(5).Cells[3].CellStyle = cellStyle2;
-            double level3Rate = (double)level3 / (double)SelectResult.Count;
+            double level3Rate = (double)level3 / SelectResult.Count;
             sheet2.GetRow(6).CreateCell(3).SetCellValue(Math.Round((level3Rate * 100), 2) + "%");
             sheet2.GetRow(6).Cells[3].CellStyle = cellStyle2;
             int level4 = SelectResult.Count(sr => sr.Energy > 10000);
             sheet2.GetRow(5).CreateCell(4).SetCellValue(level4);
             sheet2.GetRow(5).Cells[4].CellStyle = cellStyle2;
-            double level4Rate = (double)level4 / (double)SelectResult.Count;
+            double level4Rate = (double)level4 / SelectResult.Count;
             sheet2.GetRow(6).CreateCell(4).SetCellValue(Math.Round((level4Rate * 100), 2) + "%");
             sheet2.GetRow(6).Cells[4].CellStyle = cellStyle2;
 
@@ -1098,7 +1098,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     && es.ML >= reportEventLevel.lowerbound && es.ML < reportEventLevel.upperbound
                     ).Count;
 
-                    eventCount.Add((double)count);
+                    eventCount.Add(count);
                 }
 
                 reportFreqImage.AddSeries(reportEventLevel.describe, OxyColor.Parse(reportEventLevel.color), OxyColor.Parse(reportEventLevel.color), borderColor, labelPlacement, eventCount,0);
@@ -1262,7 +1262,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     && es.ML >= reportEventLevel.lowerbound && es.ML < reportEventLevel.upperbound
                     ).Count;
 
-                    eventCount.Add((double)count);
+                    eventCount.Add(count);
                 }
 
                 reportFreqImage.AddSeries(reportEventLevel.describe, OxyColor.Parse(reportEventLevel.color), OxyColor.Parse(reportEventLevel.color), borderColor, labelPlacement, eventCount, 0);
@@ -1334,7 +1334,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 List<double> eventCount = new List<double>();
                 for (int j = 0; j < 24; j++)
                 {
-                    eventCount.Add((double)random.Next(1, 20));
+                    eventCount.Add(random.Next(1, 20));
                 }
 
                 reportFreqImage.AddSeries(legendStrings[i], OxyColor.Parse(colorStrings[i]), OxyColor.Parse(colorStrings[i]), borderColor, labelPlacement, eventCount, 0);
@@ -1400,7 +1400,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 List<double> eventCount = new List<double>();
                 for (int j = 0; j < 7; j++)
                 {
-                    eventCount.Add((double)random.Next(1, 20));
+                    eventCount.Add(random.Next(1, 20));
                 }
 
                 reportFreqImage.AddSeries(legendStrings[i], OxyColor.Parse(colorStrings[i]), OxyColor.Parse(colorStrings[i]), borderColor, labelPlacement, eventCount, 0);
@@ -1466,7 +1466,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                 List<double> eventCount = new List<double>();
                 for (int j = 0; j < dd; j++)
                 {
-                    eventCount.Add((double)random.Next(1, 20));
+                    eventCount.Add(random.Next(1, 20));
                 }
 
                 reportFreqImage.AddSeries(legendStrings[i], OxyColor.Parse(colorStrings[i]), OxyColor.Parse(colorStrings[i]), borderColor, labelPlacement, eventCount, 0);

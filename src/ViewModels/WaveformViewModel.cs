@@ -436,8 +436,6 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         }
         private void UpdateChartData()
         {
-            // Declared but not read below.
-            double YRange = 3000;
             int channelCount = smList.Count * 3;
             // Channels are interleaved per station as Z, N, E. Station i fills slots 3i, 3i+1 and
             // 3i+2. This order must match the series order produced by GetSampleDataSeriesPingPu.
@@ -471,11 +469,6 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
             // The file is read in one go. Lines starting a channel contain "HA" and carry the
             // channel header. Every other line holds one sample value.
             string s;
-            string channelName = "";
-            int channelNumber = 0;
-            // This local hides the field of the same name and is not used below.
-            int _samplingFrequency = 500;
-            string timeHeader = "";
             // smList is replaced on every call. An empty file leaves it empty and leaves CurPoints
             // at its previous value.
             smList = new List<StationModel>();

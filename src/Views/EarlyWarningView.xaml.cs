@@ -648,7 +648,7 @@ namespace Zenrozo.EWS.Client.PageModule.Views
 
             var mousePoint = e.GetPosition(targetControl);
             // One notch (delta 120) adds 0.12 to the scale.
-            var scale = (double)e.Delta * 0.001;
+            var scale = e.Delta * 0.001;
             ZoomImage(transGroup, mousePoint, scale);
             e.Handled = true;
 

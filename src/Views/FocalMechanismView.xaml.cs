@@ -135,8 +135,8 @@ namespace Zenrozo.EWS.Client.PageModule.Views
             // These are pixels per map unit in each direction. The inner drawing area is the
             // canvas minus its margins. With a span of 2000 and the 700 canvas, X gets
             // (700-80-50)/2000 = 0.285 and Y gets (700-50-50)/2000 = 0.3.
-            xDrawUnit = (width - canvasLeft - canvasRight) / (double)canvasWidthRange;
-            yDrawUnit = (height - canvasTop - canvasBottom) / (double)canvasHeightRange;
+            xDrawUnit = (width - canvasLeft - canvasRight) / canvasWidthRange;
+            yDrawUnit = (height - canvasTop - canvasBottom) / canvasHeightRange;
             // The smaller of the two ratios is used for both axes, so the map keeps its aspect
             // ratio and fits inside the inner area. In the example above the shared ratio is
             // 0.285.

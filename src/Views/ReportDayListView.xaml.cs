@@ -272,8 +272,8 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                     }
                     // Focal fields are copied back and truncated to int before SetEnergy, so the
                     // energy is computed after they are set.
-                    gridEventItem.DominantFreq = (int)(e.DominantFreq);
-                    gridEventItem.SourceChara = (int)(e.FocalType);
+                    gridEventItem.DominantFreq = (int)e.DominantFreq;
+                    gridEventItem.SourceChara = (int)e.FocalType;
                     gridEventItem.Direction = e.Direction;
                     gridEventItem.SetEnergy();
                     SourceParticleEvents.Add(gridEventItem);
