@@ -393,9 +393,9 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
         private async Task InitEventList()//初始化事件列表显示
         {
-            // The window starts 21 minutes back, so the 21 one-minute labels end at the present
+            // The window starts TableShowCount minutes back, so the one-minute labels end at the present
             // minute. In design mode it starts at the fixed DStartTime instead.
-            var st = DateTime.Now.AddMinutes(-21);
+            var st = DateTime.Now.AddMinutes(-TableShowCount);
             if (GlobalConfig.IsDesign)
             {
                 st = GlobalConfig.DStartTime;
@@ -420,7 +420,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
         }
         private async Task StatEventCount()
       {
-            DateTime st = DateTime.Now.AddMinutes(-21);
+            DateTime st = DateTime.Now.AddMinutes(-TableShowCount);
             if (GlobalConfig.IsDesign)
             {
                 st = GlobalConfig.DStartTime;
@@ -468,31 +468,30 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
 
         private void DownloadWaveDataTask(string eventTimeStr, string tableName)
         {
-            string sou = eventTimeStr;
             // The folder and file names are cut from fixed character positions of the event time
             // string. Any string shorter than 19 characters throws here. The name takes characters
             // 0–3, 5–6, 8–9, 10–12, 14–15 and 17–18.
-            string fil = sou.Substring(0, 4) +
-                sou.Substring(5, 2) +
-                sou.Substring(8, 2);
-            string nam = "HA." + sou.Substring(0, 4) +
-             sou.Substring(5, 2) +
-             sou.Substring(8, 2) +
-             sou.Substring(10, 3) +
-            sou.Substring(14, 2) +
-            sou.Substring(17, 2) +
+            string folderName = eventTimeStr.Substring(0, 4) +
+                eventTimeStr.Substring(5, 2) +
+                eventTimeStr.Substring(8, 2);
+            string fileName = "HA." + eventTimeStr.Substring(0, 4) +
+             eventTimeStr.Substring(5, 2) +
+             eventTimeStr.Substring(8, 2) +
+             eventTimeStr.Substring(10, 3) +
+            eventTimeStr.Substring(14, 2) +
+            eventTimeStr.Substring(17, 2) +
             ".01" + GlobalConfig.DataTypeString;
-            string filePath = GlobalConfig.ProjectConfig.MseedFilePath + "\\" + fil + "\\";
-            string txtPath = GlobalConfig.ProjectConfig.TxtFilePath + "\\" + fil + "\\" + nam + ".txt";
+            string filePath = GlobalConfig.ProjectConfig.MseedFilePath + "\\" + folderName + "\\";
+            string txtPath = GlobalConfig.ProjectConfig.TxtFilePath + "\\" + folderName + "\\" + fileName + ".txt";
             // Download only when the mseed file is missing. When it already exists, only a missing
             // text conversion is produced, so repeated calls don't fetch the same data twice.
-            if (!File.Exists(filePath + nam + ".mseed"))
+            if (!File.Exists(filePath + fileName + ".mseed"))
             {
                 if (!Directory.Exists(filePath))
                 {
                     Directory.CreateDirectory(filePath);
                 }
-                _searchMsEventBLL.DownLoadWavedata(eventTimeStr,filePath,nam,tableName);
+                _searchMsEventBLL.DownLoadWavedata(eventTimeStr,filePath,fileName,tableName);
 
                 if (!File.Exists(txtPath))
                 {
@@ -502,7 +501,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     }
                     var stopwatch = Stopwatch.StartNew();
                     stopwatch.Start();
-                    MSeed2Asc(filePath + nam + ".mseed", txtPath);
+                    MSeed2Asc(filePath + fileName + ".mseed", txtPath);
                     stopwatch.Stop();
                     TimeSpan elapsed = stopwatch.Elapsed;
                 }
@@ -516,7 +515,7 @@ namespace Zenrozo.EWS.Client.PageModule.ViewModels
                     {
                         Directory.CreateDirectory(Path.GetDirectoryName(txtPath));
                     }
-                    MSeed2Asc(filePath + nam + ".mseed", txtPath);
+                    MSeed2Asc(filePath + fileName + ".mseed", txtPath);
                 }
             }
         }

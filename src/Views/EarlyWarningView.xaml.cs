@@ -379,7 +379,7 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                                     // Marker size grows with magnitude: ML 0 gives a factor of 2.1
                                     // and ML -2 gives 1.1. The factor is multiplied by EventSize
                                     // to give the ellipse radii.
-                                    float temp = (float)((4 + geie.ML) / 4f * 2) + .1f;
+                                    float size = (float)((4 + geie.ML) / 4f * 2) + .1f;
                                     // Elevation is mapped linearly onto the depth colour table.
                                     // For example, with ZMin -1000, ZMax 0, Z -500 and 10 colours,
                                     // the index is 5. A Z outside the configured Z range takes the
@@ -391,7 +391,7 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                                     // Northing is flipped because canvas Y grows downward. An
                                     // event at baseY lands on the bottom edge of the frame, and
                                     // one at baseY + canvasHeightRange lands on canvasTop.
-                                    dc.DrawEllipse(BrushEvent, pen2, new System.Windows.Point(canvasLeft + (geie.X - baseX) * drawUnit, canvasTop + (canvasHeightRange - (geie.Y - baseY)) * drawUnit), EventSize * temp, EventSize * temp);
+                                    dc.DrawEllipse(BrushEvent, pen2, new System.Windows.Point(canvasLeft + (geie.X - baseX) * drawUnit, canvasTop + (canvasHeightRange - (geie.Y - baseY)) * drawUnit), EventSize * size, EventSize * size);
                                 }
                             }
                         }
@@ -411,7 +411,6 @@ namespace Zenrozo.EWS.Client.PageModule.Views
             
             string dwgpath = GlobalConfig.ProjectConfig.CadFileName;
             WW.Cad.Model.DxfModel model = DwgReader.Read(dwgpath);
-            List<string> tempString = new List<string>();
             Typeface typeface = new Typeface(new FontFamily("Arial"), FontStyles.Normal, FontWeights.Normal, FontStretches.Normal);
             
             foreach (CadLayerModel clc in GlobalConfig.CadLayerConfigs)
@@ -678,17 +677,17 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         /// </summary>
         private void DrawTensile(DrawingContext dc, System.Windows.Point center, double angle, Brush brush)
         {
-            System.Windows.Point temp = new System.Windows.Point(center.X + canvasLeft, center.Y + canvasTop);
+            System.Windows.Point canvasCenter = new System.Windows.Point(center.X + canvasLeft, center.Y + canvasTop);
             RotateTransform rotate = new RotateTransform();
             rotate.Angle = angle;
-            rotate.CenterX = temp.X;
-            rotate.CenterY = temp.Y;
+            rotate.CenterX = canvasCenter.X;
+            rotate.CenterY = canvasCenter.Y;
 
-            double temp2 = 10;
-            double temp3 = 5;
+            double halfLength = 10;
+            double halfWidth = 5;
             // The ellipse is 20 × 10 pixels, with a line through its long axis.
-            EllipseGeometry circleGeometry = new EllipseGeometry(new System.Windows.Point(temp.X, canvasTop + center.Y), temp2, temp3);
-            LineGeometry lineGeometry = new LineGeometry(new System.Windows.Point(temp.X - temp2, temp.Y), new System.Windows.Point(temp.X + temp2, temp.Y));
+            EllipseGeometry circleGeometry = new EllipseGeometry(new System.Windows.Point(canvasCenter.X, canvasTop + center.Y), halfLength, halfWidth);
+            LineGeometry lineGeometry = new LineGeometry(new System.Windows.Point(canvasCenter.X - halfLength, canvasCenter.Y), new System.Windows.Point(canvasCenter.X + halfLength, canvasCenter.Y));
             circleGeometry.Transform = rotate;
             lineGeometry.Transform = rotate;
             Pen cpen = new Pen(brush, 1.5);
@@ -699,40 +698,40 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         }
         private void DrawDipSlip(DrawingContext dc, System.Windows.Point center, double angle, Brush brush)
         {
-            System.Windows.Point temp = new System.Windows.Point(center.X + canvasLeft, center.Y + canvasTop);
+            System.Windows.Point canvasCenter = new System.Windows.Point(center.X + canvasLeft, center.Y + canvasTop);
             RotateTransform rotate = new RotateTransform();
             rotate.Angle = angle;
-            rotate.CenterX = temp.X;
-            rotate.CenterY = temp.Y;
+            rotate.CenterX = canvasCenter.X;
+            rotate.CenterY = canvasCenter.Y;
 
 
-            double temp2 = 10;//半长
-            System.Windows.Point temp3 = new System.Windows.Point(temp.X - temp2, temp.Y);//左下
-            System.Windows.Point temp4 = new System.Windows.Point(temp.X - temp2, temp.Y - 4);//左上
-            System.Windows.Point temp5 = new System.Windows.Point(temp.X + temp2, temp.Y - 4);//右上
-            System.Windows.Point temp6 = new System.Windows.Point(temp.X + temp2, temp.Y);//右下
-            System.Windows.Point temp7 = new System.Windows.Point(temp.X + 2, temp.Y);//小箭头右
-            System.Windows.Point temp8 = new System.Windows.Point(temp.X + 2, temp.Y + 10);
-            System.Windows.Point temp9 = new System.Windows.Point(temp.X - 4, temp.Y + 4.5);
-            System.Windows.Point temp10 = new System.Windows.Point(temp.X - 2, temp.Y + 4.5);
-            System.Windows.Point temp11 = new System.Windows.Point(temp.X - 2, temp.Y);
+            double halfLength = 10;//半长
+            System.Windows.Point arrowPoint1 = new System.Windows.Point(canvasCenter.X - halfLength, canvasCenter.Y);//左下
+            System.Windows.Point arrowPoint2 = new System.Windows.Point(canvasCenter.X - halfLength, canvasCenter.Y - 4);//左上
+            System.Windows.Point arrowPoint3 = new System.Windows.Point(canvasCenter.X + halfLength, canvasCenter.Y - 4);//右上
+            System.Windows.Point arrowPoint4 = new System.Windows.Point(canvasCenter.X + halfLength, canvasCenter.Y);//右下
+            System.Windows.Point arrowPoint5 = new System.Windows.Point(canvasCenter.X + 2, canvasCenter.Y);//小箭头右
+            System.Windows.Point arrowPoint6 = new System.Windows.Point(canvasCenter.X + 2, canvasCenter.Y + 10);
+            System.Windows.Point arrowPoint7 = new System.Windows.Point(canvasCenter.X - 4, canvasCenter.Y + 4.5);
+            System.Windows.Point arrowPoint8 = new System.Windows.Point(canvasCenter.X - 2, canvasCenter.Y + 4.5);
+            System.Windows.Point arrowPoint9 = new System.Windows.Point(canvasCenter.X - 2, canvasCenter.Y);
             PolyLineSegment arrow1 = new PolyLineSegment();
 
-            arrow1.Points.Add(temp3);
-            arrow1.Points.Add(temp4);
-            arrow1.Points.Add(temp5);
-            arrow1.Points.Add(temp6);
-            arrow1.Points.Add(temp7);
-            arrow1.Points.Add(temp8);
+            arrow1.Points.Add(arrowPoint1);
+            arrow1.Points.Add(arrowPoint2);
+            arrow1.Points.Add(arrowPoint3);
+            arrow1.Points.Add(arrowPoint4);
+            arrow1.Points.Add(arrowPoint5);
+            arrow1.Points.Add(arrowPoint6);
 
-            arrow1.Points.Add(temp9);
-            arrow1.Points.Add(temp10);
-            arrow1.Points.Add(temp11);
+            arrow1.Points.Add(arrowPoint7);
+            arrow1.Points.Add(arrowPoint8);
+            arrow1.Points.Add(arrowPoint9);
 
             PathFigure figure1 = new PathFigure();
             figure1.IsClosed = true;
             figure1.IsFilled = true;
-            figure1.StartPoint = temp3;
+            figure1.StartPoint = arrowPoint1;
 
             // Create a collection of segments.
             PathSegmentCollection pathSegmentCollection1 =
@@ -759,24 +758,24 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         /// </summary>
         private void DrawStrikeSlip(DrawingContext dc, System.Windows.Point center, double angle, Brush brush)
         {
-            System.Windows.Point temp = new System.Windows.Point(center.X + canvasLeft, center.Y + canvasTop);
+            System.Windows.Point canvasCenter = new System.Windows.Point(center.X + canvasLeft, center.Y + canvasTop);
             RotateTransform rotate = new RotateTransform();
             rotate.Angle = angle;
             rotate.CenterX = canvasLeft + center.X;
             rotate.CenterY = canvasTop + center.Y;
 
             System.Windows.Point[] arrayPoint = new System.Windows.Point[10];
-            arrayPoint[0] = new System.Windows.Point(temp.X - 9, temp.Y - 2);
-            arrayPoint[1] = new System.Windows.Point(temp.X - 9, temp.Y - 5);
-            arrayPoint[2] = new System.Windows.Point(temp.X + 3, temp.Y - 5);
-            arrayPoint[3] = new System.Windows.Point(temp.X + 3, temp.Y - 9);
-            arrayPoint[4] = new System.Windows.Point(temp.X + 9, temp.Y - 2);
+            arrayPoint[0] = new System.Windows.Point(canvasCenter.X - 9, canvasCenter.Y - 2);
+            arrayPoint[1] = new System.Windows.Point(canvasCenter.X - 9, canvasCenter.Y - 5);
+            arrayPoint[2] = new System.Windows.Point(canvasCenter.X + 3, canvasCenter.Y - 5);
+            arrayPoint[3] = new System.Windows.Point(canvasCenter.X + 3, canvasCenter.Y - 9);
+            arrayPoint[4] = new System.Windows.Point(canvasCenter.X + 9, canvasCenter.Y - 2);
 
-            arrayPoint[5] = new System.Windows.Point(temp.X - 9, temp.Y + 2);
-            arrayPoint[6] = new System.Windows.Point(temp.X + 9, temp.Y + 2);
-            arrayPoint[7] = new System.Windows.Point(temp.X + 9, temp.Y + 5);
-            arrayPoint[8] = new System.Windows.Point(temp.X - 3, temp.Y + 5);
-            arrayPoint[9] = new System.Windows.Point(temp.X - 3, temp.Y + 9);
+            arrayPoint[5] = new System.Windows.Point(canvasCenter.X - 9, canvasCenter.Y + 2);
+            arrayPoint[6] = new System.Windows.Point(canvasCenter.X + 9, canvasCenter.Y + 2);
+            arrayPoint[7] = new System.Windows.Point(canvasCenter.X + 9, canvasCenter.Y + 5);
+            arrayPoint[8] = new System.Windows.Point(canvasCenter.X - 3, canvasCenter.Y + 5);
+            arrayPoint[9] = new System.Windows.Point(canvasCenter.X - 3, canvasCenter.Y + 9);
 
 
             PolyLineSegment arrow4 = new PolyLineSegment();

@@ -234,13 +234,12 @@ namespace Zenrozo.EWS.Client.PageModule.Views
 
         #region 震源机制代码
 
-        public void CheckJsonFile(string eventTiemStr)
+        public void CheckJsonFile(string eventTimeStr)
         {
-            string str1 = eventTiemStr;
             // The substring positions assume the fixed-layout event time string, which must be at
             // least 19 characters long. A shorter string throws ArgumentOutOfRangeException.
-            string folderName = str1.Substring(0, 4) + str1.Substring(5, 2) + str1.Substring(8, 2);
-            string fileName = "HA." + str1.Substring(0, 4) + str1.Substring(5, 2) + str1.Substring(8, 2) + str1.Substring(10, 3) + str1.Substring(14, 2) + str1.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString + ".json";
+            string folderName = eventTimeStr.Substring(0, 4) + eventTimeStr.Substring(5, 2) + eventTimeStr.Substring(8, 2);
+            string fileName = "HA." + eventTimeStr.Substring(0, 4) + eventTimeStr.Substring(5, 2) + eventTimeStr.Substring(8, 2) + eventTimeStr.Substring(10, 3) + eventTimeStr.Substring(14, 2) + eventTimeStr.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString + ".json";
             var localPath = GlobalConfig.ProjectConfig.MseedFilePath + "\\" + folderName + "\\" + fileName;
         }
 
@@ -248,15 +247,15 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         {
             //json文件的名称
 
-            string str1 = mmEvent.EventTimeStr;
-            string folderName = str1.Substring(0, 4) + str1.Substring(5, 2) + str1.Substring(8, 2);
-            string fileName = "HA." + str1.Substring(0, 4) + str1.Substring(5, 2) + str1.Substring(8, 2) + str1.Substring(10, 3) + str1.Substring(14, 2) + str1.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString + ".json";
+            string eventTimeStr = mmEvent.EventTimeStr;
+            string folderName = eventTimeStr.Substring(0, 4) + eventTimeStr.Substring(5, 2) + eventTimeStr.Substring(8, 2);
+            string fileName = "HA." + eventTimeStr.Substring(0, 4) + eventTimeStr.Substring(5, 2) + eventTimeStr.Substring(8, 2) + eventTimeStr.Substring(10, 3) + eventTimeStr.Substring(14, 2) + eventTimeStr.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString + ".json";
             string localPath = GlobalConfig.ProjectConfig.MseedFilePath + "\\" + folderName + "\\";
             // When the JSON file is missing it is downloaded first. The open below still throws if
             // the download did not create the file.
             if (!File.Exists(localPath + fileName))
             {
-                new DownloadJsonFile().Download(str1, localPath, fileName, GlobalConfig.UseWaveDataTable);
+                new DownloadJsonFile().Download(eventTimeStr, localPath, fileName, GlobalConfig.UseWaveDataTable);
             }
 
             using (StreamReader sr = File.OpenText(localPath + fileName))
@@ -289,13 +288,13 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         public void ComputeFM(MmEvent mmEvent)
         {
             //json文件的名称
-            string str1 = mmEvent.EventTimeStr;
-            string folderName = str1.Substring(0, 4) + str1.Substring(5, 2) + str1.Substring(8, 2);
-            string fileName = "HA." + str1.Substring(0, 4) + str1.Substring(5, 2) + str1.Substring(8, 2) + str1.Substring(10, 3) + str1.Substring(14, 2) + str1.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString + ".json";
+            string eventTimeStr = mmEvent.EventTimeStr;
+            string folderName = eventTimeStr.Substring(0, 4) + eventTimeStr.Substring(5, 2) + eventTimeStr.Substring(8, 2);
+            string fileName = "HA." + eventTimeStr.Substring(0, 4) + eventTimeStr.Substring(5, 2) + eventTimeStr.Substring(8, 2) + eventTimeStr.Substring(10, 3) + eventTimeStr.Substring(14, 2) + eventTimeStr.Substring(17, 2) + ".01" + GlobalConfig.DataTypeString + ".json";
             string localPath = GlobalConfig.ProjectConfig.MseedFilePath + "\\" + folderName + "\\";
             if (!File.Exists(localPath + fileName))
             {
-                new DownloadJsonFile().Download(str1, localPath, fileName, GlobalConfig.UseWaveDataTable);
+                new DownloadJsonFile().Download(eventTimeStr, localPath, fileName, GlobalConfig.UseWaveDataTable);
             }
 
             using (StreamReader sr = File.OpenText(localPath + fileName))
@@ -452,21 +451,21 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         {
             string cadPathAndName = GlobalConfig.ProjectConfig.CadFileName;
             DxfModel dxfModel = DwgReader.Read(cadPathAndName);
-            List<string> l = new List<string>();
+            List<string> entityTypes = new List<string>();
             Typeface typeface = new Typeface(new FontFamily("Arial"), FontStyles.Normal, FontWeights.Normal, FontStretches.Normal);
 
             foreach (var clc in GlobalConfig.CadLayerConfigs)
             {
                 if (clc.isShow)
                 {
-                    var lints = dxfModel.Entities.FindAll(et => et.Layer.Name == clc.name);
+                    var layerEntities = dxfModel.Entities.FindAll(et => et.Layer.Name == clc.name);
                     CadLayer cadLayer = new CadLayer(clc.name, clc.lineColor, clc.linewidth, true);
-                    foreach (DxfEntity entity in lints)
+                    foreach (DxfEntity entity in layerEntities)
                     {
                         List<Point> points = new List<Point>();
-                        if (!l.Contains(entity.EntityType))
+                        if (!entityTypes.Contains(entity.EntityType))
                         {
-                            l.Add(entity.EntityType);
+                            entityTypes.Add(entity.EntityType);
                             Console.WriteLine(entity.EntityType);
                         }
 
@@ -538,12 +537,12 @@ namespace Zenrozo.EWS.Client.PageModule.Views
 
                                         // Right-to-left flow with right alignment places the text
                                         // so that it ends at the insertion point.
-                                        var s4 = new FormattedText(mTextStr, new System.Globalization.CultureInfo("zh-CN"), FlowDirection.RightToLeft, typeface, clc.fontSize, new SolidColorBrush(clc.lineColor), 1);
-                                        s4.TextAlignment = TextAlignment.Right;
+                                        var mTextFormatted = new FormattedText(mTextStr, new System.Globalization.CultureInfo("zh-CN"), FlowDirection.RightToLeft, typeface, clc.fontSize, new SolidColorBrush(clc.lineColor), 1);
+                                        mTextFormatted.TextAlignment = TextAlignment.Right;
 
-                                        var s5 = new Point(mText.InsertionPoint.X, mText.InsertionPoint.Y);
+                                        var mTextPoint = new Point(mText.InsertionPoint.X, mText.InsertionPoint.Y);
 
-                                        cadLayer.TextCollection.Add(new CadText(s4, s5, true));
+                                        cadLayer.TextCollection.Add(new CadText(mTextFormatted, mTextPoint, true));
                                     }
                                 }
 
@@ -555,11 +554,11 @@ namespace Zenrozo.EWS.Client.PageModule.Views
                                     if (text.AlignmentPoint1.X >= GlobalConfig.ProjectConfig.WorkArea.EMin && text.AlignmentPoint1.X <= GlobalConfig.ProjectConfig.WorkArea.EMax && text.AlignmentPoint1.Y >= GlobalConfig.ProjectConfig.WorkArea.NMin && text.AlignmentPoint1.Y <= GlobalConfig.ProjectConfig.WorkArea.NMax)
                                     {
                                         string textStr = text.Text;
-                                        var s6 = new FormattedText(textStr, new System.Globalization.CultureInfo("zh-CN"), FlowDirection.RightToLeft, typeface, clc.fontSize, new SolidColorBrush(clc.lineColor), 1);
-                                        s6.TextAlignment = TextAlignment.Right;
-                                        var s7 = new Point(text.AlignmentPoint1.X, text.AlignmentPoint1.Y);
+                                        var textFormatted = new FormattedText(textStr, new System.Globalization.CultureInfo("zh-CN"), FlowDirection.RightToLeft, typeface, clc.fontSize, new SolidColorBrush(clc.lineColor), 1);
+                                        textFormatted.TextAlignment = TextAlignment.Right;
+                                        var textPoint = new Point(text.AlignmentPoint1.X, text.AlignmentPoint1.Y);
 
-                                        cadLayer.TextCollection.Add(new CadText(s6, s7, true));
+                                        cadLayer.TextCollection.Add(new CadText(textFormatted, textPoint, true));
                                     }
                                 }
                                 break;
