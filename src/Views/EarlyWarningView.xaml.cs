@@ -683,11 +683,11 @@ namespace Zenrozo.EWS.Client.PageModule.Views
             rotate.CenterX = canvasCenter.X;
             rotate.CenterY = canvasCenter.Y;
 
-            double halfLength = 10;
-            double halfWidth = 5;
+            double semimajorAxis = 10;
+            double semiminorAxis = 5;
             // The ellipse is 20 × 10 pixels, with a line through its long axis.
-            EllipseGeometry circleGeometry = new EllipseGeometry(new System.Windows.Point(canvasCenter.X, canvasTop + center.Y), halfLength, halfWidth);
-            LineGeometry lineGeometry = new LineGeometry(new System.Windows.Point(canvasCenter.X - halfLength, canvasCenter.Y), new System.Windows.Point(canvasCenter.X + halfLength, canvasCenter.Y));
+            EllipseGeometry circleGeometry = new EllipseGeometry(new System.Windows.Point(canvasCenter.X, canvasTop + center.Y), semimajorAxis, semiminorAxis);
+            LineGeometry lineGeometry = new LineGeometry(new System.Windows.Point(canvasCenter.X - semimajorAxis, canvasCenter.Y), new System.Windows.Point(canvasCenter.X + semimajorAxis, canvasCenter.Y));
             circleGeometry.Transform = rotate;
             lineGeometry.Transform = rotate;
             Pen cpen = new Pen(brush, 1.5);
@@ -706,32 +706,32 @@ namespace Zenrozo.EWS.Client.PageModule.Views
 
 
             double halfLength = 10;//半长
-            System.Windows.Point arrowPoint1 = new System.Windows.Point(canvasCenter.X - halfLength, canvasCenter.Y);//左下
-            System.Windows.Point arrowPoint2 = new System.Windows.Point(canvasCenter.X - halfLength, canvasCenter.Y - 4);//左上
-            System.Windows.Point arrowPoint3 = new System.Windows.Point(canvasCenter.X + halfLength, canvasCenter.Y - 4);//右上
-            System.Windows.Point arrowPoint4 = new System.Windows.Point(canvasCenter.X + halfLength, canvasCenter.Y);//右下
-            System.Windows.Point arrowPoint5 = new System.Windows.Point(canvasCenter.X + 2, canvasCenter.Y);//小箭头右
-            System.Windows.Point arrowPoint6 = new System.Windows.Point(canvasCenter.X + 2, canvasCenter.Y + 10);
-            System.Windows.Point arrowPoint7 = new System.Windows.Point(canvasCenter.X - 4, canvasCenter.Y + 4.5);
-            System.Windows.Point arrowPoint8 = new System.Windows.Point(canvasCenter.X - 2, canvasCenter.Y + 4.5);
-            System.Windows.Point arrowPoint9 = new System.Windows.Point(canvasCenter.X - 2, canvasCenter.Y);
+            System.Windows.Point point1 = new System.Windows.Point(canvasCenter.X - halfLength, canvasCenter.Y);//左下
+            System.Windows.Point point2 = new System.Windows.Point(canvasCenter.X - halfLength, canvasCenter.Y - 4);//左上
+            System.Windows.Point point3 = new System.Windows.Point(canvasCenter.X + halfLength, canvasCenter.Y - 4);//右上
+            System.Windows.Point point4 = new System.Windows.Point(canvasCenter.X + halfLength, canvasCenter.Y);//右下
+            System.Windows.Point point5 = new System.Windows.Point(canvasCenter.X + 2, canvasCenter.Y);//小箭头右
+            System.Windows.Point point6 = new System.Windows.Point(canvasCenter.X + 2, canvasCenter.Y + 10);
+            System.Windows.Point point7 = new System.Windows.Point(canvasCenter.X - 4, canvasCenter.Y + 4.5);
+            System.Windows.Point point8 = new System.Windows.Point(canvasCenter.X - 2, canvasCenter.Y + 4.5);
+            System.Windows.Point point9 = new System.Windows.Point(canvasCenter.X - 2, canvasCenter.Y);
             PolyLineSegment arrow1 = new PolyLineSegment();
 
-            arrow1.Points.Add(arrowPoint1);
-            arrow1.Points.Add(arrowPoint2);
-            arrow1.Points.Add(arrowPoint3);
-            arrow1.Points.Add(arrowPoint4);
-            arrow1.Points.Add(arrowPoint5);
-            arrow1.Points.Add(arrowPoint6);
+            arrow1.Points.Add(point1);
+            arrow1.Points.Add(point2);
+            arrow1.Points.Add(point3);
+            arrow1.Points.Add(point4);
+            arrow1.Points.Add(point5);
+            arrow1.Points.Add(point6);
 
-            arrow1.Points.Add(arrowPoint7);
-            arrow1.Points.Add(arrowPoint8);
-            arrow1.Points.Add(arrowPoint9);
+            arrow1.Points.Add(point7);
+            arrow1.Points.Add(point8);
+            arrow1.Points.Add(point9);
 
             PathFigure figure1 = new PathFigure();
             figure1.IsClosed = true;
             figure1.IsFilled = true;
-            figure1.StartPoint = arrowPoint1;
+            figure1.StartPoint = point1;
 
             // Create a collection of segments.
             PathSegmentCollection pathSegmentCollection1 =

@@ -707,19 +707,19 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         //绘制张性资源
         private void DrawTensile(DrawingContext dc, Point center, double angle, Brush brush)
         {
-            // The symbol geometry is built unrotated around t, then turned about t by the given
-            // angle.
-            Point t = new Point(center.X + canvasLeft, center.Y + canvasTop);
+            // The symbol geometry is built unrotated around canvasCenter, then turned about it by the
+            // given angle.
+            Point canvasCenter = new Point(center.X + canvasLeft, center.Y + canvasTop);
             RotateTransform rotateTransform1 = new RotateTransform();
             rotateTransform1.Angle = angle;
-            rotateTransform1.CenterX = t.X;
-            rotateTransform1.CenterY = t.Y;
+            rotateTransform1.CenterX = canvasCenter.X;
+            rotateTransform1.CenterY = canvasCenter.Y;
 
             double semimajorAxis = 10;
             double semiminorAxis = 5;
 
-            EllipseGeometry ellipseGeometry1 = new EllipseGeometry(new Point(t.X, canvasTop + center.Y), semimajorAxis, semiminorAxis);
-            LineGeometry lineGeometry = new LineGeometry(new Point(t.X - semimajorAxis, t.Y), new Point(t.X + semimajorAxis, t.Y));
+            EllipseGeometry ellipseGeometry1 = new EllipseGeometry(new Point(canvasCenter.X, canvasTop + center.Y), semimajorAxis, semiminorAxis);
+            LineGeometry lineGeometry = new LineGeometry(new Point(canvasCenter.X - semimajorAxis, canvasCenter.Y), new Point(canvasCenter.X + semimajorAxis, canvasCenter.Y));
             ellipseGeometry1.Transform = rotateTransform1;
             lineGeometry.Transform = rotateTransform1;
 
@@ -732,23 +732,23 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         //绘制纵滑资源
         private void DrawDipSlip(DrawingContext dc, Point center, double angle, Brush brush)
         {
-            Point t = new Point(center.X + canvasLeft, center.Y + canvasTop);
+            Point canvasCenter = new Point(center.X + canvasLeft, center.Y + canvasTop);
             RotateTransform rotateTransform1 = new RotateTransform();
             rotateTransform1.Angle = angle;
-            rotateTransform1.CenterX = t.X;
-            rotateTransform1.CenterY = t.Y;
+            rotateTransform1.CenterX = canvasCenter.X;
+            rotateTransform1.CenterY = canvasCenter.Y;
 
-            var direction = 10.0;
+            var halfLength = 10.0;
 
-            Point point1 = new Point(t.X - direction, t.Y - 0 / 2);
-            Point point2 = new Point(t.X - direction, t.Y - 4);
-            Point point3 = new Point(t.X + direction, t.Y - 4);
-            Point point4 = new Point(t.X + direction, t.Y + 0 / 2);
-            Point point5 = new Point(t.X + direction - 8, t.Y + 0 / 2);
-            Point point6 = new Point(t.X + direction - 8, t.Y + direction);
-            Point point7 = new Point(t.X - 4, t.Y + 4.5);
-            Point point8 = new Point(t.X - direction + 8, t.Y + 4.5);
-            Point point9 = new Point(t.X - direction + 8, t.Y + 0 / 2);
+            Point point1 = new Point(canvasCenter.X - halfLength, canvasCenter.Y);
+            Point point2 = new Point(canvasCenter.X - halfLength, canvasCenter.Y - 4);
+            Point point3 = new Point(canvasCenter.X + halfLength, canvasCenter.Y - 4);
+            Point point4 = new Point(canvasCenter.X + halfLength, canvasCenter.Y);
+            Point point5 = new Point(canvasCenter.X + halfLength - 8, canvasCenter.Y);
+            Point point6 = new Point(canvasCenter.X + halfLength - 8, canvasCenter.Y + halfLength);
+            Point point7 = new Point(canvasCenter.X - 4, canvasCenter.Y + 4.5);
+            Point point8 = new Point(canvasCenter.X - halfLength + 8, canvasCenter.Y + 4.5);
+            Point point9 = new Point(canvasCenter.X - halfLength + 8, canvasCenter.Y);
 
 
             PolyLineSegment polyLineSegment1 = new PolyLineSegment();
@@ -782,17 +782,17 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         //绘制走滑资源
         private void DrawStrikeSlip(DrawingContext dc, Point center, double angle, Brush brush)
         {
-            Point t = new Point(center.X + canvasLeft, center.Y + canvasTop);
+            Point canvasCenter = new Point(center.X + canvasLeft, center.Y + canvasTop);
             RotateTransform rotateTransform1 = new RotateTransform();
             rotateTransform1.Angle = angle;
             rotateTransform1.CenterX = canvasLeft + center.X;
             rotateTransform1.CenterY = canvasTop + center.Y;
 
-            Point point1 = new Point(t.X - 9, t.Y - 2);
-            Point point2 = new Point(t.X - 9, t.Y - 5);
-            Point point3 = new Point(t.X + 3, t.Y - 5);
-            Point point4 = new Point(t.X + 3, t.Y - 9);
-            Point point5 = new Point(t.X + 9, t.Y - 2);
+            Point point1 = new Point(canvasCenter.X - 9, canvasCenter.Y - 2);
+            Point point2 = new Point(canvasCenter.X - 9, canvasCenter.Y - 5);
+            Point point3 = new Point(canvasCenter.X + 3, canvasCenter.Y - 5);
+            Point point4 = new Point(canvasCenter.X + 3, canvasCenter.Y - 9);
+            Point point5 = new Point(canvasCenter.X + 9, canvasCenter.Y - 2);
             PolyLineSegment polyLineSegment1 = new PolyLineSegment();
             polyLineSegment1.Points.Add(point1);
             polyLineSegment1.Points.Add(point2);
@@ -816,11 +816,11 @@ namespace Zenrozo.EWS.Client.PageModule.Views
             centerPen.Freeze();
             dc.DrawGeometry(brush, centerPen, pathGeometry);
 
-            Point point6 = new Point(t.X - 9, t.Y + 2);
-            Point point7 = new Point(t.X + 9, t.Y + 2);
-            Point point8 = new Point(t.X + 9, t.Y + 5);
-            Point point9 = new Point(t.X - 3, t.Y + 5);
-            Point point10 = new Point(t.X - 3, t.Y + 9);
+            Point point6 = new Point(canvasCenter.X - 9, canvasCenter.Y + 2);
+            Point point7 = new Point(canvasCenter.X + 9, canvasCenter.Y + 2);
+            Point point8 = new Point(canvasCenter.X + 9, canvasCenter.Y + 5);
+            Point point9 = new Point(canvasCenter.X - 3, canvasCenter.Y + 5);
+            Point point10 = new Point(canvasCenter.X - 3, canvasCenter.Y + 9);
             PolyLineSegment polyLineSegment2 = new PolyLineSegment();
             polyLineSegment2.Points.Add(point6);
             polyLineSegment2.Points.Add(point7);
@@ -846,17 +846,17 @@ namespace Zenrozo.EWS.Client.PageModule.Views
         //绘制台站资源
         private void DrawStation(DrawingContext dc, Point center, string text, double size, Brush brush)
         {
-            Point t = new Point(center.X + canvasLeft, center.Y + canvasTop);
+            Point point = new Point(center.X + canvasLeft, center.Y + canvasTop);
             // The station box is a square of side `size` centred on the station, with its name
             // drawn inside the top-left corner.
-            Rect rect = new Rect(t.X - size / 2, t.Y - size / 2, size, size);
+            Rect rect = new Rect(point.X - size / 2, point.Y - size / 2, size, size);
 
             Pen centerPen = new Pen(brush, 1);
             centerPen.Freeze();
             dc.DrawRectangle(Brushes.Transparent, centerPen, rect);
 
             FormattedText formattedText = new FormattedText(text, new System.Globalization.CultureInfo("zh-CN"), FlowDirection.LeftToRight, new Typeface("Arial"), stationFontSize, brush, 1);
-            dc.DrawText(formattedText, new Point(t.X - size / 2 + 1, t.Y - size / 2 + 5));
+            dc.DrawText(formattedText, new Point(point.X - size / 2 + 1, point.Y - size / 2 + 5));
         }
 
         //绘制格网资源
