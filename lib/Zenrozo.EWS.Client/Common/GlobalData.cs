@@ -70,21 +70,20 @@ namespace Zenrozo.EWS.Client.Common
         /// the file is missing, short or unreadable, or has three values or fewer.</summary>
         public static int GetDominFreq(string eventTime)
         {
-            string sou = eventTime;
             // This uses the same position-based naming as the waveform download, plus a .json
             // extension. Both must stay in step, or the lookup misses the downloaded file.
-            string fil = sou.Substring(0, 4) +
-            sou.Substring(5, 2) +
-            sou.Substring(8, 2);
-            string nam = "HA." + sou.Substring(0, 4) +
-             sou.Substring(5, 2) +
-             sou.Substring(8, 2) +
-             sou.Substring(10, 3) +
-            sou.Substring(14, 2) +
-            sou.Substring(17, 2) +
+            string folderName = eventTime.Substring(0, 4) +
+            eventTime.Substring(5, 2) +
+            eventTime.Substring(8, 2);
+            string fileName = "HA." + eventTime.Substring(0, 4) +
+             eventTime.Substring(5, 2) +
+             eventTime.Substring(8, 2) +
+             eventTime.Substring(10, 3) +
+            eventTime.Substring(14, 2) +
+            eventTime.Substring(17, 2) +
             ".01" + GlobalConfig.DataTypeString + ".json"
             ;
-            string filePath = GlobalConfig.ProjectConfig.MseedFilePath + "\\" + fil + "\\" + nam;
+            string filePath = GlobalConfig.ProjectConfig.MseedFilePath + "\\" + folderName + "\\" + fileName;
             int semi = 0;
             if (File.Exists(filePath))
             {
